@@ -32,7 +32,7 @@ namespace Hex.Common
             this.m_server = server;
             this.m_port = port;
             _tcpClient = new TcpClient(server, port);
-            _tcpClient.SendTimeout = -1;
+            _tcpClient.SendTimeout = 0;
             this.Closed = false;
             this.IsConnected = true;
         }

@@ -6,6 +6,8 @@ namespace Hex.Common
     internal class User32
     {
         public const int GCL_HICON = -14;
+        public const short SW_HIDE = 0;
+        public const short SW_SHOW = 5;
 
         [DllImport("user32.dll", CharSet = CharSet.Auto)]
         public static extern int EnableWindow(IntPtr hwnd, bool bEnable);

@@ -58,7 +58,7 @@ namespace Hex.Common.Config
                 {
                     if (null == _configFileWatcher)
                     {
-                        _configFileWatcher = FileWatchHandler.StartWatching(new FileInfo(m_ConfigFile), ReloadConfig);
+                        _configFileWatcher = FolderWatchHandler.StartWatching(Path.GetDirectoryName(m_ConfigFile), Path.GetFileName(m_ConfigFile), ReloadConfig);
                     }
                 }
                 else
@@ -82,7 +82,7 @@ namespace Hex.Common.Config
                 {
                     if (null == _settingsFileWatcher)
                     {
-                        _settingsFileWatcher = FileWatchHandler.StartWatching(new FileInfo(m_SettingsFile), ReloadSettings);
+                        _settingsFileWatcher = FolderWatchHandler.StartWatching(Path.GetDirectoryName(m_SettingsFile), Path.GetFileName(m_SettingsFile), ReloadSettings);
                     }
                 }
                 else
@@ -138,8 +138,8 @@ namespace Hex.Common.Config
             WatchSettingsFile = true;
         }
 
-        private FileWatchHandler _configFileWatcher = null;
-        private FileWatchHandler _settingsFileWatcher = null;
+        private FolderWatchHandler _configFileWatcher = null;
+        private FolderWatchHandler _settingsFileWatcher = null;
 
         private XmlProperties m_Config;
         private XmlProperties m_Settings;

@@ -1565,7 +1565,7 @@ namespace RalroRa
 
         private void btnLangSet_Click(object sender, RoutedEventArgs e)
         {
-            if (App.Config.Culture.Equals("en-US"))
+            if (!App.Config.Culture.Equals("zh-CN"))
             {
                 btnLangSet.Content = "EN";
                 App.Config.Culture = "zh-CN";

@@ -397,7 +397,6 @@ m_UserId, m_Password, roleFlag);
 					IsLogin = true;
 					App.User.UserId = XmlExtend.GetSingleNodeText(msgEvent.EventData, "account", "").Trim();
 					App.Config.UpdataCurrentUserInfo(App.User.UserId);
-					App.Config.LastUser = App.User.UserId;
 					User user = App.Config.FindUser(App.User.UserId);
 					if (user == null)
 					{
@@ -526,6 +525,7 @@ m_UserId, m_Password, roleFlag);
 					OnLoginDone("", XmlExtend.GetSingleNodeText(msgEvent.EventData, "status", ""));
 					App.User.AutoLogin = false;
 					App.Config.SaveUserList();
+					App.Config.LastUser = App.User.UserId;
 					evtName = evtName.Replace("LoginDone", "MissCallStatus");
 					/*同步问题可能导致未处理第一条未接来电背景灯闪烁*/
 					while (MessageEventReceived == null) Thread.Sleep(10);

@@ -102,7 +102,7 @@ namespace RalroRa.Utils
 
             webReq.Accept = "application/xml, text/xml,*/*";
             webReq.KeepAlive = true;
-            webReq.ContentType = "multipart/form-data; boundary =" + boundary;
+            webReq.ContentType = "multipart/form-data; boundary =" + boundary.Substring(2);
             // Must equal the exact total of the three writes below. HttpWebRequest rejects a body
             // that is longer or shorter than this.
             webReq.ContentLength = bPart1.Length + fileContent.Length + bPost2.Length;

@@ -80,6 +80,9 @@ namespace RalroRa
 
             // Setup window bindings.
             this.DataContext = this;
+
+            // 打开时按空的搜索文本列出全部坐席
+            searchTxetBox_TextChanged(searchTxetBox, null);
         }
 
         /// <summary>

@@ -1,0 +1,51 @@
+namespace RalroRa.Model
+{
+    /// <summary>
+    /// A copy of the browser's download item as it was at one update, for DownloadDlg.
+    /// </summary>
+    public class DownloadItem
+    {
+        public DownloadItem(Xilium.CefGlue.CefDownloadItem item)
+        {
+            SuggestedFileName = item.SuggestedFileName;
+            OriginalUrl = item.OriginalUrl;
+            Url = item.Url;
+            Id = item.Id;
+            FullPath = item.FullPath;
+            ContentDisposition = item.ContentDisposition;
+            ReceivedBytes = item.ReceivedBytes;
+            PercentComplete = item.PercentComplete;
+            CurrentSpeed = item.CurrentSpeed;
+            TotalBytes = item.TotalBytes;
+            IsComplete = item.IsComplete;
+            IsCanceled = item.IsCanceled;
+            IsInProgress = item.IsInProgress;
+        }
+
+        public string SuggestedFileName { get; private set; }
+
+        public string OriginalUrl { get; private set; }
+
+        public string Url { get; private set; }
+
+        public uint Id { get; private set; }
+
+        public string FullPath { get; private set; }
+
+        public string ContentDisposition { get; private set; }
+
+        public long ReceivedBytes { get; private set; }
+
+        public int PercentComplete { get; private set; }
+
+        public long CurrentSpeed { get; private set; }
+
+        public long TotalBytes { get; private set; }
+
+        public bool IsComplete { get; private set; }
+
+        public bool IsCanceled { get; private set; }
+
+        public bool IsInProgress { get; private set; }
+    }
+}

@@ -1,0 +1,17 @@
+using System.Windows;
+using RalroRa.Model;
+
+namespace RalroRa.Services.MsgHandler
+{
+    //USB告警
+    class UsbAlarmHandler : PopupMessageHandler
+    {
+        protected override BaseMessage ParseMessage(Model.MessageEvent msg)
+        {
+            InfoMessage result = new InfoMessage(Application.Current.FindResource("strAppName").ToString(),
+                                                 msg.EventData.InnerText,
+                                                 MessageBoxImage.Error);
+            return result;
+        }
+    }
+}

@@ -8,11 +8,7 @@ namespace RalroRa.Model
         public DownloadItem(Xilium.CefGlue.CefDownloadItem item)
         {
             SuggestedFileName = item.SuggestedFileName;
-            OriginalUrl = item.OriginalUrl;
-            Url = item.Url;
-            Id = item.Id;
             FullPath = item.FullPath;
-            ContentDisposition = item.ContentDisposition;
             ReceivedBytes = item.ReceivedBytes;
             PercentComplete = item.PercentComplete;
             CurrentSpeed = item.CurrentSpeed;
@@ -24,15 +20,7 @@ namespace RalroRa.Model
 
         public string SuggestedFileName { get; private set; }
 
-        public string OriginalUrl { get; private set; }
-
-        public string Url { get; private set; }
-
-        public uint Id { get; private set; }
-
         public string FullPath { get; private set; }
-
-        public string ContentDisposition { get; private set; }
 
         public long ReceivedBytes { get; private set; }
 

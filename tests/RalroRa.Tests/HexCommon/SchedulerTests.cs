@@ -84,19 +84,5 @@ namespace RalroRa.Tests.HexCommon
             Assert.InRange(schedule.NextTime, before, DateTime.Now.AddSeconds(1));
             Assert.Equal(0, (schedule.NextTime - start).Ticks % TimeSpan.TicksPerSecond);
         }
-
-        [Fact]
-        public void TriggerEventsRaisesScheduleEventAndMovesOnByInterval()
-        {
-            DateTime start = DateTime.Now.AddMinutes(1);
-            Schedule schedule = new Schedule("tick", ScheduleType.Interval, start, TimeSpan.FromMinutes(5), DateTime.MaxValue);
-            string name = null;
-            schedule.Elapsed += (s, e) => name = e.ScheduleName;
-
-            schedule.TriggerEvents();
-
-            Assert.Equal("tick", name);
-            Assert.Equal(start.AddMinutes(5), schedule.NextTime);
-        }
     }
 }

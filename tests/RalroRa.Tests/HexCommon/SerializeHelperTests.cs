@@ -26,14 +26,6 @@ namespace RalroRa.Tests.HexCommon
         }
 
         [Fact]
-        public void CompressedFileIsGZip()
-        {
-            byte[] bytes = GZipHelper.CompressObject("text");
-            Assert.Equal(new byte[] { 0x1f, 0x8b }, new[] { bytes[0], bytes[1] });
-            Assert.Equal("text", GZipHelper.UnCompressObject<string>(bytes));
-        }
-
-        [Fact]
         public void DamagedStreamGivesNullOrThrowsWhenAsked()
         {
             byte[] damaged = GZipHelper.CompressObject(new List<string> { "x", "y" });

@@ -1,3 +1,5 @@
+using System.Windows.Media;
+
 namespace RalroRa.Lib.TaskbarNotify
 {
     /// <summary>
@@ -5,5 +7,21 @@ namespace RalroRa.Lib.TaskbarNotify
     /// </summary>
     public class TaskbarIcon : H.NotifyIcon.TaskbarIcon
     {
+        /// <summary>
+        /// The package makes an icon only from .ico data, so each image (the PNGs in resources/) is
+        /// handed on as the package's GeneratedIconSource, which draws it. A disposed icon takes none.
+        /// </summary>
+        public new ImageSource IconSource
+        {
+            get { return base.IconSource; }
+            set
+            {
+                if (IsDisposed)
+                {
+                    return;
+                }
+                base.IconSource = value == null ? null : new H.NotifyIcon.GeneratedIconSource { BackgroundSource = value };
+            }
+        }
     }
 }

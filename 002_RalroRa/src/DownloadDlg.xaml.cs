@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.Windows;
 using System.Windows.Threading;
 using Hex.Common;
@@ -9,8 +8,8 @@ namespace RalroRa
 {
     /// <summary>
     /// Shows the browser's current download. MainWindow replaces App.downargs with a new snapshot
-    /// on every update, so the dialog reads it again twice a second; once the file is complete it
-    /// can be opened, or its folder.
+    /// on every update, so the dialog reads it again twice a second until the file is complete
+    /// or cancelled.
     /// </summary>
     public partial class DownloadDlg : Window
     {
@@ -39,23 +38,12 @@ namespace RalroRa
             if (item == null)
                 return;
             txtFileName.Text = item.SuggestedFileName;
-            txtFileName.ToolTip = item.FullPath;
             ProgressDownload.Value = item.PercentComplete;
             txtTotalBytes.Text = string.Format("{0}/{1}", FileOperate.GetAutoSizeString(Convert.ToDouble(item.ReceivedBytes), 2), FileOperate.GetAutoSizeString(Convert.ToDouble(item.TotalBytes), 2));
-            if (item.IsInProgress)
-            {
-                txtSpeed.Text = string.Format("{0}/s", FileOperate.GetAutoSizeString(Convert.ToDouble(item.CurrentSpeed), 2));
-            }
-            else
-            {
-                txtSpeed.Text = "";
-            }
             if (item.IsComplete)
             {
                 ProgressDownload.Value = 100;
                 txtComplete.Visibility = Visibility.Visible;
-                btnOpenFile.Visibility = Visibility.Visible;
-                btnOpenFolder.Visibility = Visibility.Visible;
                 timer.Stop();
             }
             else if (item.IsCanceled)
@@ -63,33 +51,6 @@ namespace RalroRa
                 txtCanceled.Visibility = Visibility.Visible;
                 timer.Stop();
             }
-        }
-
-        private void btnOpenFile_Click(object sender, RoutedEventArgs e)
-        {
-            try
-            {
-                Process.Start(item.FullPath);
-            }
-            catch (Exception ex)
-            {
-                LoggingService.Error(ex);
-            }
-            this.Close();
-        }
-
-        private void btnOpenFolder_Click(object sender, RoutedEventArgs e)
-        {
-            try
-            {
-                // Opens the folder with the downloaded file selected.
-                Process.Start("explorer.exe", string.Format("/select,\"{0}\"", item.FullPath));
-            }
-            catch (Exception ex)
-            {
-                LoggingService.Error(ex);
-            }
-            this.Close();
         }
 
         private void btnClose_Click(object sender, RoutedEventArgs e)

@@ -5,8 +5,8 @@ using System.Windows.Media.Imaging;
 namespace RalroRa
 {
     /// <summary>
-    /// Message box in the application's look: an icon, the message and the buttons asked for.
-    /// OK and Yes close it with DialogResult true, No and Cancel with false.
+    /// Message box in the application's look: an icon, the message and OK, which closes it with
+    /// DialogResult true. Every caller asks for MessageBoxButton.OK.
     /// </summary>
     public partial class MessageDlg : Window
     {
@@ -34,24 +34,6 @@ namespace RalroRa
                 imgIcon.Source = Imaging.CreateBitmapSourceFromHIcon(sysIcon.Handle, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
             else
                 imgIcon.Visibility = Visibility.Collapsed;
-
-            switch (buttons)
-            {
-                case MessageBoxButton.OKCancel:
-                    btnCancel.Visibility = Visibility.Visible;
-                    break;
-                case MessageBoxButton.YesNo:
-                    btnOK.Visibility = Visibility.Collapsed;
-                    btnYes.Visibility = Visibility.Visible;
-                    btnNo.Visibility = Visibility.Visible;
-                    break;
-                case MessageBoxButton.YesNoCancel:
-                    btnOK.Visibility = Visibility.Collapsed;
-                    btnYes.Visibility = Visibility.Visible;
-                    btnNo.Visibility = Visibility.Visible;
-                    btnCancel.Visibility = Visibility.Visible;
-                    break;
-            }
         }
 
         public string Message
@@ -62,11 +44,6 @@ namespace RalroRa
         private void btnOK_Click(object sender, RoutedEventArgs e)
         {
             DialogResult = true;
-        }
-
-        private void btnCancel_Click(object sender, RoutedEventArgs e)
-        {
-            DialogResult = false;
         }
     }
 }

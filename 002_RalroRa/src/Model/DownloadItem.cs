@@ -8,32 +8,23 @@ namespace RalroRa.Model
         public DownloadItem(Xilium.CefGlue.CefDownloadItem item)
         {
             SuggestedFileName = item.SuggestedFileName;
-            FullPath = item.FullPath;
             ReceivedBytes = item.ReceivedBytes;
             PercentComplete = item.PercentComplete;
-            CurrentSpeed = item.CurrentSpeed;
             TotalBytes = item.TotalBytes;
             IsComplete = item.IsComplete;
             IsCanceled = item.IsCanceled;
-            IsInProgress = item.IsInProgress;
         }
 
         public string SuggestedFileName { get; private set; }
 
-        public string FullPath { get; private set; }
-
         public long ReceivedBytes { get; private set; }
 
         public int PercentComplete { get; private set; }
-
-        public long CurrentSpeed { get; private set; }
 
         public long TotalBytes { get; private set; }
 
         public bool IsComplete { get; private set; }
 
         public bool IsCanceled { get; private set; }
-
-        public bool IsInProgress { get; private set; }
     }
 }

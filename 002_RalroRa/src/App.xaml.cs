@@ -94,6 +94,11 @@ namespace RalroRa
             GroupList = new ObservableCollection<GroupPopMessage>();
 
             string lang = Config.Culture.Equals("zh-CN") ? "zh-CN" : "en-US";
+            if (string.IsNullOrEmpty(Config.Culture))
+            {
+                // First start: keep the language in use, which every Culture test reads.
+                Config.Culture = lang;
+            }
             Resources.MergedDictionaries.Add(new ResourceDictionary
             {
                 Source = new Uri(string.Format("pack://application:,,,/RalroRa;component/Lang/{0}.xaml", lang), UriKind.RelativeOrAbsolute)

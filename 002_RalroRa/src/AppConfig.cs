@@ -413,6 +413,8 @@ namespace RalroRa
                 App.User.UsbAlarm = user.UsbAlarm;
                 App.User.ContactInfo = user.ContactInfo;
                 App.User.MissCallStatus = user.MissCallStatus;
+                App.User.MissOrderStatus = user.MissOrderStatus;
+                App.User.OrderStatusChange = user.OrderStatusChange;
             }
         }
         public void UpdataCurrentUserInfo(string UserId)
@@ -466,6 +468,8 @@ namespace RalroRa
                 App.User.UsbAlarm = user.UsbAlarm;
                 App.User.ContactInfo = user.ContactInfo;
                 App.User.MissCallStatus = user.MissCallStatus;
+                App.User.MissOrderStatus = user.MissOrderStatus;
+                App.User.OrderStatusChange = user.OrderStatusChange;
             }
             else
             {
@@ -486,6 +490,8 @@ namespace RalroRa
                 App.User.UsbAlarm = "";
                 App.User.ContactInfo = "";
                 App.User.MissCallStatus = "";
+                App.User.MissOrderStatus = "";
+                App.User.OrderStatusChange = "";
             }
         }
 
@@ -618,6 +624,8 @@ namespace RalroRa
                     user.UsbAlarm = m_UserConfig.GetString(root1 + ".UsbAlarm", "1");
                     user.ContactInfo = m_UserConfig.GetString(root1 + ".ContactInfo", "1");
                     user.MissCallStatus = m_UserConfig.GetString(root1 + ".MissCallStatus", "1");
+                    user.MissOrderStatus = m_UserConfig.GetString(root1 + ".MissOrderStatus", "1");
+                    user.OrderStatusChange = m_UserConfig.GetString(root1 + ".OrderStatusChange", "1");
                     m_Users.Add(user);
                 }
             }
@@ -675,6 +683,8 @@ namespace RalroRa
                 user.UsbAlarm = App.User.UsbAlarm;
                 user.ContactInfo = App.User.ContactInfo;
                 user.MissCallStatus = App.User.MissCallStatus;
+                user.MissOrderStatus = App.User.MissOrderStatus;
+                user.OrderStatusChange = App.User.OrderStatusChange;
             }
 
             int _UserCount = m_UserConfig.GetInt32("UserCount", 0);
@@ -721,6 +731,8 @@ namespace RalroRa
                     m_UserConfig.SetString(root + ".UsbAlarm", user.UsbAlarm);
                     m_UserConfig.SetString(root + ".ContactInfo", user.ContactInfo);
                     m_UserConfig.SetString(root + ".MissCallStatus", user.MissCallStatus);
+                    m_UserConfig.SetString(root + ".MissOrderStatus", user.MissOrderStatus);
+                    m_UserConfig.SetString(root + ".OrderStatusChange", user.OrderStatusChange);
                 }
             }
         }
@@ -750,6 +762,8 @@ namespace RalroRa
             IniConfig.DeleteKey("UserSettigns", root + ".UsbAlarm");
             IniConfig.DeleteKey("UserSettigns", root + ".ContactInfo");
             IniConfig.DeleteKey("UserSettigns", root + ".MissCallStatus");
+            IniConfig.DeleteKey("UserSettigns", root + ".MissOrderStatus");
+            IniConfig.DeleteKey("UserSettigns", root + ".OrderStatusChange");
             m_UserConfig.SetInt32("UserCount", m_Users.Count - 1);
         }
 
@@ -857,6 +871,8 @@ namespace RalroRa
                 m_UserConfig.SetString(root + ".UsbAlarm", user.UsbAlarm);
                 m_UserConfig.SetString(root + ".ContactInfo", user.ContactInfo);
                 m_UserConfig.SetString(root + ".MissCallStatus", user.MissCallStatus);
+                m_UserConfig.SetString(root + ".MissOrderStatus", user.MissOrderStatus);
+                m_UserConfig.SetString(root + ".OrderStatusChange", user.OrderStatusChange);
             }
             SaveUserList();
         }

@@ -1549,6 +1549,10 @@ namespace RalroRa
             {
                 IsSwichAccout = true;
                 LoggingService.Debug("switch seat, app restart!");
+                StreamWriter writer = new StreamWriter(AppDomain.CurrentDomain.BaseDirectory + "\\logs\\wsclose.txt");
+                writer.Write("1");
+                writer.Flush();
+                writer.Close();
             }
         }
 

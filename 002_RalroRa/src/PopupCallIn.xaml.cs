@@ -43,6 +43,15 @@ namespace RalroRa
         }
 
         /// <summary>
+        /// 接听: the page answers the call, then the pop-up closes.
+        /// </summary>
+        private void btnAnswer_Click(object sender, RoutedEventArgs e)
+        {
+            App.GetService<IPopupService>().AnswerCall();
+            App.GetService<IPopupService>().Close();
+        }
+
+        /// <summary>
         /// 转接: reads the agent list afresh and opens TransferDlg beside the pop-up once all of it
         /// has arrived.
         /// </summary>

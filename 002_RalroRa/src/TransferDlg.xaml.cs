@@ -45,12 +45,14 @@ namespace RalroRa
 
             this.Loaded += Dlg_Loaded;
 
-            LoadAccountList();
-
             CallType=strCallType;
             CallId=strCallId;
             PhoneNO=strPhoneNO;
             PhoneName=strPhoneName;
+
+            // Lists every agent (the search with the empty text) before the list binds them.
+            searchTxetBox_TextChanged(searchTxetBox, null);
+            LoadAccountList();
 
             PopupControl_X = X;
             PopupControl_Y = Y;
@@ -80,9 +82,6 @@ namespace RalroRa
 
             // Setup window bindings.
             this.DataContext = this;
-
-            // 打开时按空的搜索文本列出全部坐席
-            searchTxetBox_TextChanged(searchTxetBox, null);
         }
 
         /// <summary>

@@ -4,7 +4,7 @@ using RalroRa.Model;
 namespace RalroRa.Services.MsgHandler
 {
     //USB告警
-    class UsbAlarmHandler : PopupMessageHandler
+    class UsbAlarmHandler : UniquePopupMessageHandler
     {
         protected override BaseMessage ParseMessage(Model.MessageEvent msg)
         {

@@ -13,7 +13,6 @@ namespace RalroRa.Lib.TaskbarNotify
         /// </summary>
         public new ImageSource IconSource
         {
-            get { return base.IconSource; }
             set
             {
                 if (IsDisposed)

@@ -65,6 +65,8 @@ namespace Hex.Common
                 while (true)
                 {
                     string cmdLine = Console.ReadLine();
+                    if (null == cmdLine)
+                        break;
                     try
                     {
                         if (!string.IsNullOrEmpty(cmdLine))

@@ -127,7 +127,7 @@ namespace Hex.Common
             if (m_RegexFilter == null
                 || (m_RegexFilter != null && m_RegexFilter.IsMatch(e.Name)))
             {
-                LoggingService.DebugFormatted("FolderWatchHandler_OnChanged: {0}, {1} ", e.ChangeType, m_folder, e.Name);
+                LoggingService.DebugFormatted("FolderWatchHandler_OnChanged: {0}, {1}, {2}", e.ChangeType, m_folder, e.Name);
                 m_timer.Change(TimeoutMillis, Timeout.Infinite);
             }
         }
@@ -141,7 +141,7 @@ namespace Hex.Common
             if (m_RegexFilter == null
                 || (m_RegexFilter != null && m_RegexFilter.IsMatch(e.Name)))
             {
-                LoggingService.DebugFormatted("FolderWatchHandler_OnChanged: {0}, {1} ", e.ChangeType, m_folder, e.Name);
+                LoggingService.DebugFormatted("FolderWatchHandler_OnChanged: {0}, {1}, {2}", e.ChangeType, m_folder, e.Name);
                 m_timer.Change(TimeoutMillis, Timeout.Infinite);
             }
         }

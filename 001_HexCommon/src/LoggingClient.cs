@@ -97,6 +97,7 @@ namespace Hex.Common
 
                             if (TryReConnect())
                                 continue;
+                            break;
                         }
 
                         bool compree = BitConverter.ToBoolean(dataLen, 4);
@@ -110,6 +111,8 @@ namespace Hex.Common
                                 break;
                             received += count;
                         }
+                        if (received < packLen)
+                            break;
 
                         if (compree)
                         {
@@ -160,6 +163,7 @@ namespace Hex.Common
 
             LoggingClient.log.InfoFormat("已断开连接!{0}:{1}",
                         this.m_server, this.m_port);
+            _thread = null;
         }
 
         bool TryReConnect()
@@ -215,7 +219,7 @@ namespace Hex.Common
             }
         }
 
-        bool _Closed = false;
+        volatile bool _Closed = false;
         public bool Closed
         {
             get
@@ -227,13 +231,12 @@ namespace Hex.Common
 
         public void Close()
         {
+            this.Closed = true;
             if (null != _tcpClient.Client)
             {
                 _tcpClient.Client.Close();
                 _tcpClient.Close();
             }
-
-            this.Closed = true;
         }
     }
     [Serializable]

@@ -15,6 +15,11 @@ namespace Hex.Common
         private Timer _timer = null;
 
         /// <summary>
+        /// 定时器最长的等待时间(毫秒)
+        /// </summary>
+        private const uint MaxDueTime = uint.MaxValue - 1;
+
+        /// <summary>
         /// 调度器事件定义
         /// </summary>
         public event EventHandler<ScheduleEventArgs> ScheduleElapsed;
@@ -62,11 +67,14 @@ namespace Hex.Common
         /// <returns></returns>
         public Schedule GetSchedule(string scheduleName)
         {
-            foreach (Schedule s in _scheduleList)
+            lock (_scheduleList)
             {
-                if (String.Compare(s.Name, scheduleName, true) == 0)
+                foreach (Schedule s in _scheduleList)
                 {
-                    return s;
+                    if (String.Compare(s.Name, scheduleName, true) == 0)
+                    {
+                        return s;
+                    }
                 }
             }
             return null;
@@ -77,28 +85,38 @@ namespace Hex.Common
         /// <param name="obj"></param>
         private void DispatchEvents(object obj)
         {
-            try
+            lock (_scheduleList)
             {
-                if (_nextSchedule == null) return;
+                try
+                {
+                    if (_nextSchedule == null) return;
 
-                //处理只执行一次且结束时间小于下次触发时间的同名调度器
-                _nextSchedule.TriggerEvents();
-                
-                ThreadPool.QueueUserWorkItem(OnScheduleElapsed, _nextSchedule.Name);
-                if (_nextSchedule.ScheduleType == ScheduleType.Once
-                    || _nextSchedule.NextTime > _nextSchedule.EndTime)
-                {
-                    RemoveSchedule(_nextSchedule);
+                    //定时器最长只等约49天，离触发时间还有一毫秒以上时继续等待
+                    if (_nextSchedule.NextTime.Subtract(DateTime.Now).TotalMilliseconds >= 1)
+                    {
+                        SetNextEventTime();
+                        return;
+                    }
+
+                    //处理只执行一次且结束时间小于下次触发时间的同名调度器
+                    _nextSchedule.TriggerEvents();
+                    
+                    ThreadPool.QueueUserWorkItem(OnScheduleElapsed, _nextSchedule.Name);
+                    if (_nextSchedule.ScheduleType == ScheduleType.Once
+                        || _nextSchedule.NextTime > _nextSchedule.EndTime)
+                    {
+                        RemoveSchedule(_nextSchedule);
+                    }
+                    else
+                    {
+                        SortScheduleList();
+                        SetNextEventTime();//设置下一个触发时间
+                    }
                 }
-                else
+                catch (Exception ex)
                 {
-                    SortScheduleList();
-                    SetNextEventTime();//设置下一个触发时间
+                    LoggingService.Error(ex);
                 }
-            }
-            catch (Exception ex)
-            {
-                LoggingService.Error(ex);
             }
         }
 
@@ -118,7 +136,7 @@ namespace Hex.Common
             
             TimeSpan ts = _nextSchedule.NextTime.Subtract(DateTime.Now);
             if (ts < TimeSpan.Zero) ts = TimeSpan.Zero;
-            _timer.Change((long)ts.TotalMilliseconds, Timeout.Infinite);
+            _timer.Change((long)Math.Min(ts.TotalMilliseconds, MaxDueTime), Timeout.Infinite);
         }
 
         /// <summary>
@@ -127,14 +145,17 @@ namespace Hex.Common
         /// <param name="s">添加的调度器信息</param>
         public void AddSchedule(Schedule s)
         {
-            if (GetSchedule(s.Name) != null) throw new Exception("Schedule with the same name already exists");
-            if (s.NextTime < DateTime.Now)
+            lock (_scheduleList)
             {
-                s.CalculateNextInvokeTime();
+                if (GetSchedule(s.Name) != null) throw new Exception("Schedule with the same name already exists");
+                if (s.NextTime < DateTime.Now)
+                {
+                    s.CalculateNextInvokeTime();
+                }
+                _scheduleList.Add(s);
+                SortScheduleList();
+                if (_scheduleList[0] == s) SetNextEventTime();
             }
-            _scheduleList.Add(s);
-            SortScheduleList();
-            if (_scheduleList[0] == s) SetNextEventTime();
         }
 
         private void SortScheduleList()
@@ -150,8 +171,11 @@ namespace Hex.Common
         /// <param name="s">移除的调度器</param>
         public void RemoveSchedule(Schedule s)
         {
-            _scheduleList.Remove(s);
-            SetNextEventTime();
+            lock (_scheduleList)
+            {
+                _scheduleList.Remove(s);
+                SetNextEventTime();
+            }
         }
 
         /// <summary>
@@ -165,17 +189,23 @@ namespace Hex.Common
 
         public void Clear()
         {
-            _timer.Change(Timeout.Infinite, Timeout.Infinite);
-            _scheduleList.Clear();
-            _nextSchedule = null;
+            lock (_scheduleList)
+            {
+                _timer.Change(Timeout.Infinite, Timeout.Infinite);
+                _scheduleList.Clear();
+                _nextSchedule = null;
+            }
         }
         /// <summary>
         /// 启动已经加载的所有调度器
         /// </summary>
         public void Continue()
         {
-            SortScheduleList();
-            SetNextEventTime();
+            lock (_scheduleList)
+            {
+                SortScheduleList();
+                SetNextEventTime();
+            }
         }
         /// <summary>
         /// 停止所有的调度器

@@ -41,7 +41,7 @@ namespace Hex.Common
             }
             else
             {
-                using (FileStream stream = File.OpenWrite(file))
+                using (FileStream stream = File.Create(file))
                 {
                     _binarySerialize.Serialize(stream, o);
                     stream.Close();

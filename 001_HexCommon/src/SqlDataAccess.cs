@@ -189,7 +189,15 @@ namespace Hex.Common
              SqlTransaction trans = m_Conn.BeginTransaction();
             using (SqlCommand cmd = new SqlCommand(strSql, m_Conn, trans))
             {
-                errortCount = cmd.ExecuteNonQuery();
+                try
+                {
+                    errortCount = cmd.ExecuteNonQuery();
+                }
+                catch
+                {
+                    trans.Rollback();
+                    throw;
+                }
             }
             return trans;
         }

@@ -53,6 +53,6 @@ namespace Hex.Common
 
         // 调用API 改变类样式 修改窗体任务栏图标
         [DllImport("user32.dll", CharSet = CharSet.Auto)]
-        public static extern long SetClassLong(IntPtr hwnd, int nIndex, IntPtr dwNewLong);
+        public static extern uint SetClassLong(IntPtr hwnd, int nIndex, IntPtr dwNewLong);
     }
 }

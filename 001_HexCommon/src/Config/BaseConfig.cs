@@ -60,6 +60,10 @@ namespace Hex.Common.Config
                     {
                         _configFileWatcher = FolderWatchHandler.StartWatching(Path.GetDirectoryName(m_ConfigFile), Path.GetFileName(m_ConfigFile), ReloadConfig);
                     }
+                    else
+                    {
+                        _configFileWatcher.Enabled = true;
+                    }
                 }
                 else
                 {
@@ -83,6 +87,10 @@ namespace Hex.Common.Config
                     if (null == _settingsFileWatcher)
                     {
                         _settingsFileWatcher = FolderWatchHandler.StartWatching(Path.GetDirectoryName(m_SettingsFile), Path.GetFileName(m_SettingsFile), ReloadSettings);
+                    }
+                    else
+                    {
+                        _settingsFileWatcher.Enabled = true;
                     }
                 }
                 else

@@ -81,5 +81,35 @@ namespace RalroRa.Tests.HexCommon
                 config.WatchSettingsFile = false;
             }
         }
+
+        [Fact]
+        public void WatchingTurnedOffAndOnAgainSeesChangesToBothFiles()
+        {
+            using (TempDir dir = new TempDir())
+            using (ManualResetEventSlim configChanged = new ManualResetEventSlim())
+            using (ManualResetEventSlim settingsChanged = new ManualResetEventSlim())
+            {
+                string configFile = dir.File("config.xml"), settings = dir.File("settings.xml");
+                File.WriteAllText(settings, SettingsXml);
+                TestConfig config = new TestConfig(configFile, settings);
+                config.WatchConfigFile = true;
+                config.ConfigFileChanged += (s, e) => configChanged.Set();
+                config.SettingsFileChanged += (s, e) => settingsChanged.Set();
+                config.WatchConfigFile = false;
+                config.WatchSettingsFile = false;
+
+                config.WatchConfigFile = true;
+                config.WatchSettingsFile = true;
+                File.WriteAllText(configFile, SettingsXml);
+                File.WriteAllText(settings, SettingsXml.Replace("42", "44"));
+
+                Assert.True(configChanged.Wait(TimeSpan.FromSeconds(20)));
+                Assert.True(settingsChanged.Wait(TimeSpan.FromSeconds(20)));
+                Assert.Equal(44, config.GetSettings("Count", 0));
+                Assert.Equal("agent", config.GetConfig("Name", ""));
+                config.WatchConfigFile = false;
+                config.WatchSettingsFile = false;
+            }
+        }
     }
 }

@@ -73,6 +73,22 @@ namespace RalroRa.Tests.HexCommon
         }
 
         [Fact]
+        public void ScheduleMoreThanFortyNineDaysAheadIsAddedAndWaits()
+        {
+            using (Scheduler scheduler = new Scheduler())
+            {
+                bool fired = false;
+                scheduler.ScheduleElapsed += (s, e) => fired = true;
+
+                scheduler.AddSchedule(new Schedule("far", ScheduleType.Once, DateTime.Now.AddDays(60), TimeSpan.Zero, DateTime.MaxValue));
+
+                Assert.Equal(1, scheduler.Count());
+                Thread.Sleep(200);
+                Assert.False(fired);
+            }
+        }
+
+        [Fact]
         public void PassedRepeatingScheduleMovesToItsNextRunInTheFuture()
         {
             DateTime before = DateTime.Now;

@@ -577,7 +577,7 @@ namespace RalroRa
                     }
                     else
                     {
-                        ServerIpAddr serverip = App.Config.FindServer(user.ServerAddr);
+                        ServerIpAddr serverip = App.Config.FindServer(user.ServerAddr.Split(':')[0]);
                         if (serverip == null)
                         {
                             serverip = new ServerIpAddr();
@@ -764,6 +764,21 @@ namespace RalroRa
             IniConfig.DeleteKey("UserSettigns", root + ".MissCallStatus");
             IniConfig.DeleteKey("UserSettigns", root + ".MissOrderStatus");
             IniConfig.DeleteKey("UserSettigns", root + ".OrderStatusChange");
+            // Later users move down one place, as LoadUserList reads User1 to UserCount; a key a
+            // user lacks is deleted from the place it moves to.
+            string[] keys = { ".Id", ".Accounter", ".Pwd", ".ServerProtocol", ".ServerAddr", ".ServerPort", ".WSPort",
+                ".ServerMac", ".RemberPwd", ".AutoLogin", ".LoginStatus", ".CloseMode", ".CloseRemember", ".CloseClickOK",
+                ".AccountExitId", ".AccountOffline", ".WebSocketClosedId", ".EnMusic", ".GroupAdd", ".UsbAlarm",
+                ".ContactInfo", ".MissCallStatus", ".MissOrderStatus", ".OrderStatusChange" };
+            int count = m_UserConfig.GetInt32("UserCount", 0);
+            for (int n = i + 1; n < count; n++)
+            {
+                foreach (string key in keys)
+                {
+                    m_UserConfig.SetString(string.Format("User{0}{1}", n, key), m_UserConfig.GetString(string.Format("User{0}{1}", n + 1, key), null));
+                    IniConfig.DeleteKey("UserSettigns", string.Format("User{0}{1}", n + 1, key));
+                }
+            }
             m_UserConfig.SetInt32("UserCount", m_Users.Count - 1);
         }
 

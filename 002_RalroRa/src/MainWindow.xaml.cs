@@ -604,8 +604,6 @@ namespace RalroRa
         {
             LoggingService.Debug("App_Exit");
             IsCheckUpdate = false;
-            if (m_WebView != null)
-                m_WebView.Dispose();
 
           
             if(m_ConfigDlg != null)
@@ -614,6 +612,8 @@ namespace RalroRa
             }
             notifyIcon.Dispose();
             ExecuteJavaScript();
+            if (m_WebView != null)
+                m_WebView.Dispose();
             try
             {
                 if (App.VmsgDlg != null)
@@ -696,7 +696,7 @@ namespace RalroRa
             m_WebView.Browser.GetMainFrame().ExecuteJavaScript(script, "", 1);
         }
 
-        private static string EscapeJs(string value)
+        internal static string EscapeJs(string value)
         {
             if (string.IsNullOrEmpty(value))
                 return value;
@@ -1013,12 +1013,12 @@ namespace RalroRa
             }
 
             LoggingService.Debug(string.Format("js,IsLoading:{0}", m_WebView.Browser.IsLoading));
-            string script = m_LoginScript.Replace("{uid}", App.User.UserId).
-                            Replace("{pwd}", App.User.Password).
+            string script = m_LoginScript.Replace("{uid}", EscapeJs(App.User.UserId)).
+                            Replace("{pwd}", EscapeJs(App.User.Password)).
                             Replace("{cflag}", App.CallBackFlag).
                             Replace("{wsport}", App.User.WSPort.ToString()).
-                            Replace("{sipAcc}", App.User.Accounter).
-                            Replace("{sipPass}", App.User.sipPass).
+                            Replace("{sipAcc}", EscapeJs(App.User.Accounter)).
+                            Replace("{sipPass}", EscapeJs(App.User.sipPass)).
                             Replace("{sipPort}", App.User.sipPort).
                             Replace("{webrtc}", App.isuseWebrtc.ToString().ToLower()).
                             Replace("{rtcServer}", App.rtcServer);
@@ -1351,8 +1351,8 @@ namespace RalroRa
                         LoggingService.Debug("weblogindone,WaitLoadStoryboard.stop");
                         this.Dispatcher.BeginInvoke(setWaitVisibility2);
                     }
-                    System.Threading.Thread.Sleep(100);
                 }
+                System.Threading.Thread.Sleep(100);
             }
             LoggingService.Debug("out CheckUpdateThread");
         }
@@ -1398,7 +1398,7 @@ namespace RalroRa
                         LoggingService.Debug("Message is ignored");
                         continue;
                     }
-                    string sendMsg = returnData.Substring(13);
+                    string sendMsg = returnData.Substring(14);
                     this.Dispatcher.BeginInvoke(new Action(() =>
                     {
                         var warmDlg = new WarmPromptDlg("", sendMsg);
@@ -1461,7 +1461,7 @@ namespace RalroRa
                 destFileName = string.Format("{0}_{1}_{2}.csv", App.User.ServerMac, macAddress, curDate);
                 destFileName = destFileName.Replace(":", "");
                 var stringBulder = new StringBuilder();
-                stringBulder.AppendFormat("{0},{1},{2},{3},{4},{5},{6}", DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss"), "2.0.0.25", App.swver, App.webversion, App.dbver, App.telebookver, App.User.Accounter);
+                stringBulder.AppendFormat("{0},{1},{2},{3},{4},{5},{6}", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), "2.0.0.25", App.swver, App.webversion, App.dbver, App.telebookver, App.User.Accounter);
                 foreach (RalroRa.Model.User item in App.Config.UserList)
                 {
                     stringBulder.AppendFormat(",{0}",item.Accounter);

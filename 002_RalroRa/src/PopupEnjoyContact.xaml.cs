@@ -75,7 +75,7 @@ namespace RalroRa
                 }
 
             }
-            String param = String.Format("<id>{0}</id><type>{1}</type><enjoyname>{2}</enjoyname>",this.Share_Ids,Share_IsSelect,this.Share_enjoyname);
+            String param = String.Format("<id>{0}</id><type>{1}</type><enjoyname>{2}</enjoyname>",System.Security.SecurityElement.Escape(this.Share_Ids),Share_IsSelect,System.Security.SecurityElement.Escape(this.Share_enjoyname));
             App.GetService<IAgentService>().EnjoyContact(param);
             App.GetService<IPopupService>().Close();
         }

@@ -87,7 +87,7 @@ namespace RalroRa
                 WindowlessRenderingEnabled=true,
                 LogFile = "logs/cef.log",
                 CachePath = "cache",
-                RemoteDebuggingPort = 8687
+                RemoteDebuggingPort = 0
             };
 
             try

@@ -20,6 +20,8 @@ namespace RalroRa
 
 		private string SavePath;
 
+		private WebClient webClient;
+
 		internal Grid LayoutRoot;
 
 		internal TextBlock txttitle;
@@ -44,7 +46,7 @@ namespace RalroRa
 			base.Owner = System.Windows.Application.Current.MainWindow;
 			if (addr.Contains("http"))
 			{
-				this.address = string.Format("{0}//mccdb/web.tar.gz", addr);
+				this.address = string.Format("{0}/mccdb/web.tar.gz", addr);
 			}
 			else
 			{
@@ -52,7 +54,7 @@ namespace RalroRa
 			}
 			this.SavePath = System.Windows.Forms.Application.StartupPath + "\\Update\\web.tar.gz";
 			System.IO.File.Delete(this.SavePath);
-			WebClient webClient = new WebClient();
+			this.webClient = new WebClient();
 			webClient.DownloadProgressChanged += new DownloadProgressChangedEventHandler(this.Client_DownloadProgressChanged);
 			webClient.DownloadFileCompleted += new AsyncCompletedEventHandler(this.Client_DownloadFileCompleted);
 			webClient.DownloadFileAsync(new System.Uri(this.address), this.SavePath);
@@ -70,6 +72,11 @@ namespace RalroRa
 				e.Cancelled,
 				e.Error
 			});
+			this.webClient.Dispose();
+			if (e.Cancelled)
+			{
+				return;
+			}
 			if (System.IO.File.Exists(this.SavePath) && e.Error == null)
 			{
 				string text = System.Windows.Forms.Application.StartupPath + "\\web.tar.gz";
@@ -94,6 +101,7 @@ namespace RalroRa
 
 		private void btnClose_Click(object sender, System.Windows.RoutedEventArgs e)
 		{
+			this.webClient.CancelAsync();
 			this.DialogResult = new bool?(false);
 			base.Close();
 		}

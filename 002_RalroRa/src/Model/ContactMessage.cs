@@ -117,14 +117,14 @@ namespace RalroRa.Model
             // 20-character name becomes 16 characters.
             if (CallCompany.Length > 13)
             {
-                CallCompany = string.Format(CallCompany.Substring(0, 13) + "...");
+                CallCompany = string.Format("{0}...", CallCompany.Substring(0, 13));
             }
             CallNote = msg.EventData.GetSingleNodeText("note", "");
             // Notes are cut to 15 characters plus "...", so a 30-character note shows as 18
             // characters.
             if (CallNote.Length > 15)
             {
-                CallNote = string.Format(CallNote.Substring(0, 15) + "...");
+                CallNote = string.Format("{0}...", CallNote.Substring(0, 15));
             }
 
             // Falls back to the phone number when no name is sent. PhoneNo may still be null if

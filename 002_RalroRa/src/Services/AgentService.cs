@@ -11,6 +11,8 @@ using System.Windows.Interop;
 using System.Security.Cryptography.X509Certificates;
 using System.Security.Cryptography;
 using System.Net;
+using System.Net.Security;
+using System.Security;
 using System.Text.RegularExpressions;
 using Hex.Common;
 using RalroRa.Model;
@@ -96,7 +98,7 @@ namespace RalroRa.Services
     <roleflag>{2}</roleflag>
     <webflag>1</webflag>
 ",
-m_UserId, m_Password, roleFlag);
+SecurityElement.Escape(m_UserId), SecurityElement.Escape(m_Password), roleFlag);
 
 			string xmlRequest = BuildRequest(xmlData, "Login");
 			if (Send2Mccs != null)
@@ -867,6 +869,7 @@ m_UserId, m_Password, roleFlag);
 			catch (Exception ex)
 			{
 				LoggingService.DebugFormatted("create local wav directory {0} failed {1}", localWavDir, ex.Message);
+				webClient.Dispose();
 				return;
 			}
 			try
@@ -876,7 +879,7 @@ m_UserId, m_Password, roleFlag);
 				{
 					if (!File.Exists(localWav))
 					{
-						ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, sslPolicyErrors) => true;
+						ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, sslPolicyErrors) => sslPolicyErrors == SslPolicyErrors.None;
 						webClient.DownloadFile(new Uri(Recordurl), localWav);
 
 					}
@@ -899,6 +902,7 @@ m_UserId, m_Password, roleFlag);
 			}
 			else if (isDownloadOK)
 			{
+				webClient.Dispose();
 				Application.Current.Dispatcher.BeginInvoke((Action)(() =>
 				{
 					LoggingService.Error(string.Format("invalid wav file {0}", localWav));
@@ -949,7 +953,7 @@ m_UserId, m_Password, roleFlag);
 					if (!File.Exists(localWav))
 					{
 						LoggingService.Debug(wavhead);
-						ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, sslPolicyErrors) => true;
+						ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, sslPolicyErrors) => sslPolicyErrors == SslPolicyErrors.None;
 						try
 						{
 							if (Recordcodec.Equals("g729")) {
@@ -1001,7 +1005,7 @@ m_UserId, m_Password, roleFlag);
 					{
 						LoggingService.Debug(Recordurl);
 						Recordurl = string.Format("{0}/record?file={1}", Recordurl.Substring(0, Recordurl.LastIndexOf('/')), Recordurl.Substring(Recordurl.LastIndexOf('/') + 1));
-						ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, sslPolicyErrors) => true;
+						ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, sslPolicyErrors) => sslPolicyErrors == SslPolicyErrors.None;
 						try
 						{
 							webClient.DownloadFile(new Uri(Recordurl), localWav);
@@ -1044,7 +1048,7 @@ m_UserId, m_Password, roleFlag);
 					if (!File.Exists(localWav))
 					{
 						LoggingService.Debug(wavhead);
-						ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, sslPolicyErrors) => true;
+						ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, sslPolicyErrors) => sslPolicyErrors == SslPolicyErrors.None;
 						try
 						{
 							if (Recordcodec.Equals("dat"))
@@ -1189,7 +1193,7 @@ m_UserId, m_Password, roleFlag);
 				result = "";
 			}
 
-			DoScript("recordConvertTextDone('" + result + "')");
+			DoScript("recordConvertTextDone('" + MainWindow.EscapeJs(result) + "')");
 		}
 		public string DownloadRecorder()
 		{
@@ -1203,7 +1207,7 @@ m_UserId, m_Password, roleFlag);
 				webClient.Dispose();
 				return "";
 			}
-			ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, sslPolicyErrors) => true;
+			ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, sslPolicyErrors) => sslPolicyErrors == SslPolicyErrors.None;
 			try
 			{
 				if (!Directory.Exists(localWavDir))

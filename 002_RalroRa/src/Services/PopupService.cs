@@ -226,7 +226,8 @@ namespace RalroRa.Services
                     i = true;
                     Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                     {
-                        m_TaskbarIcon.IconSource = new BitmapImage(new Uri("pack://application:,,,/RalroRa;component/resources/none.png"));
+                        if (isShark)
+                            m_TaskbarIcon.IconSource = new BitmapImage(new Uri("pack://application:,,,/RalroRa;component/resources/none.png"));
                     }));
                 }
                 Thread.Sleep(450);

@@ -52,6 +52,7 @@ namespace RalroRa.Utils
                 catch (Exception ex)
                 {
                     LoggingService.Error(ex);
+                    HKLM.Close();
                     return false;
                 }
               
@@ -69,6 +70,7 @@ namespace RalroRa.Utils
                 catch (Exception ex)
                 {
                     LoggingService.Error(ex);
+                    HKLM.Close();
                     return false;
                 }
             }

@@ -199,8 +199,10 @@ namespace RalroRa.Utils
         {
             try
             {
-                var myPing = new Ping();
-                myPing.Send(strIP, 1000);    //1000 为超时时间，单位是毫秒
+                using (var myPing = new Ping())
+                {
+                    myPing.Send(strIP, 1000);    //1000 为超时时间，单位是毫秒
+                }
                 return true;
             }
             catch

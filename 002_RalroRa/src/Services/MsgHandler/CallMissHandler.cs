@@ -39,6 +39,9 @@ namespace RalroRa.Services.MsgHandler
                 // slot. Order of first appearance is kept.
                 for (int i = 0; i < remindstring.Length; i++)
                 {
+                    // Empty entries, as between the two separators of "a||b", name no one.
+                    if (string.IsNullOrEmpty(remindstring[i]))
+                        continue;
                     for (int n = 0; n < 10; n++)
                     {
                         if (remindname[n] == remindstring[i])
@@ -48,9 +51,6 @@ namespace RalroRa.Services.MsgHandler
                         }
                         else
                         {
-                            // Empty strings from "a||b" match an empty slot as "already present"
-                            // before any new name is placed. That can merge them into slot order
-                            // unpredictably.
                             if (string.IsNullOrEmpty(remindname[n]))
                             {
                                 remindname[n] = remindstring[i];

@@ -150,7 +150,7 @@ namespace RalroRa.Services.MsgHandler
         }
 
         /// <summary>
-        /// Returns true once the command is written, whatever net use reports.
+        /// Returns true once the command has run, whatever net use reports.
         /// </summary>
         public static bool disconnectState(string path)
         {
@@ -168,6 +168,8 @@ namespace RalroRa.Services.MsgHandler
                 string dosLine = "net use * /del /y";
                 proc.StandardInput.WriteLine(dosLine);
                 proc.StandardInput.WriteLine("exit");
+                proc.StandardOutput.ReadToEnd();
+                proc.WaitForExit();
                 LoggingService.Debug("net use * /del /y");
                 Flag = true;
             }

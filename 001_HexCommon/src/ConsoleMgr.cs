@@ -164,10 +164,6 @@ namespace Hex.Common
         {
 
             long res = User32.SetClassLong(ConsoleHandle, User32.GCL_HICON, hIcon);
-            if (res == 0)
-            {
-                int res2 = Kernel32.GetLastError();
-            }
             return res != 0;
         }
     }

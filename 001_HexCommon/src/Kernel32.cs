@@ -21,8 +21,5 @@ namespace Hex.Common
 
         [DllImport("kernel32.dll")]
         public static extern bool SetConsoleCtrlHandler(HandlerRoutine handler, bool add);
-
-        [DllImport("kernel32.dll")]
-        public static extern int GetLastError();
     }
 }

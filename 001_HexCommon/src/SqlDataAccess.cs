@@ -181,9 +181,9 @@ namespace Hex.Common
         }
         /// <summary>
         /// The returned transaction is still open, and the caller must commit or roll it back.
-        /// errortCount receives the ExecuteNonQuery result, not an error count.
+        /// rowsAffected receives the ExecuteNonQuery result.
         /// </summary>
-        public SqlTransaction ExecSqlRetTransaction(string strSql, out int errortCount)
+        public SqlTransaction ExecSqlRetTransaction(string strSql, out int rowsAffected)
         {
             OpenConn();
              SqlTransaction trans = m_Conn.BeginTransaction();
@@ -191,7 +191,7 @@ namespace Hex.Common
             {
                 try
                 {
-                    errortCount = cmd.ExecuteNonQuery();
+                    rowsAffected = cmd.ExecuteNonQuery();
                 }
                 catch
                 {

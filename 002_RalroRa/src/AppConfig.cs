@@ -196,16 +196,16 @@ namespace RalroRa
                         var url1 = "http" + "://" + App.User.ServerAddr + "/mcc/en/webLogin.html";
                         if (App.Config.Culture.Equals("zh-CN"))
                         {
-                            var ss = RalroRa.Utils.httpdownload.GetFile(url1);
-                            if (ss)
+                            var enPageFound = RalroRa.Utils.httpdownload.GetFile(url1);
+                            if (enPageFound)
                                 return "http" + "://" + App.User.ServerAddr + "/mcc/webLogin.html";
                             else
                                 return "http" + "://" + App.User.ServerAddr + "/mcc/ch/webLogin.html";
                         }
                         else
                         {
-                            var ss = RalroRa.Utils.httpdownload.GetFile(url1);
-                            if (ss)
+                            var enPageFound = RalroRa.Utils.httpdownload.GetFile(url1);
+                            if (enPageFound)
                                 return url1;
                             else
                                 return "http" + "://" + App.User.ServerAddr + "/mcc/webLogin.html";
@@ -221,16 +221,16 @@ namespace RalroRa
                         var url1 = "http" + "://" + App.User.ServerAddr + (App.User.ServerPort == 80 ? "" : ":" + App.User.ServerPort) + "/mcc/en/webLogin.html";
                         if (App.Config.Culture.Equals("zh-CN"))
                         {
-                            var ss = RalroRa.Utils.httpdownload.GetFile(url1);
-                            if (ss)
+                            var enPageFound = RalroRa.Utils.httpdownload.GetFile(url1);
+                            if (enPageFound)
                                 return "http" + "://" + App.User.ServerAddr + (App.User.ServerPort == 80 ? "" : ":" + App.User.ServerPort) + "/mcc/webLogin.html";
                             else
                                 return "http" + "://" + App.User.ServerAddr + (App.User.ServerPort == 80 ? "" : ":" + App.User.ServerPort) + "/mcc/ch/webLogin.html";
                         }
                         else
                         {
-                            var ss = RalroRa.Utils.httpdownload.GetFile(url1);
-                            if (ss)
+                            var enPageFound = RalroRa.Utils.httpdownload.GetFile(url1);
+                            if (enPageFound)
                                 return url1;
                             else
                                 return "http" + "://" + App.User.ServerAddr + (App.User.ServerPort == 80 ? "" : ":" + App.User.ServerPort) + "/mcc/webLogin.html";
@@ -269,16 +269,16 @@ namespace RalroRa
                         var url1 = "https" + "://" + App.User.ServerAddr + "/mcc/en/webLogin.html";
                         if (App.Config.Culture.Equals("zh-CN"))
                         {
-                            var ss = RalroRa.Utils.httpdownload.GetFile(url1);
-                            if (ss)
+                            var enPageFound = RalroRa.Utils.httpdownload.GetFile(url1);
+                            if (enPageFound)
                                 return "https" + "://" + App.User.ServerAddr + "/mcc/webLogin.html";
                             else
                                 return "https" + "://" + App.User.ServerAddr + "/mcc/ch/webLogin.html";
                         }
                         else
                         {
-                            var ss = RalroRa.Utils.httpdownload.GetFile(url1);
-                            if (ss)
+                            var enPageFound = RalroRa.Utils.httpdownload.GetFile(url1);
+                            if (enPageFound)
                                 return url1;
                             else
                                 return "https" + "://" + App.User.ServerAddr + "/mcc/webLogin.html";
@@ -311,16 +311,16 @@ namespace RalroRa
                         var url1 = "https" + "://" + App.User.ServerAddr + (App.User.ServerPort == 80 ? "" : ":" + App.User.ServerPort) + "/mcc/en/webLogin.html";
                         if (App.Config.Culture.Equals("zh-CN"))
                         {
-                            var ss = RalroRa.Utils.httpdownload.GetFile(url1);
-                            if (ss)
+                            var enPageFound = RalroRa.Utils.httpdownload.GetFile(url1);
+                            if (enPageFound)
                                 return "https" + "://" + App.User.ServerAddr + (App.User.ServerPort == 80 ? "" : ":" + App.User.ServerPort) + "/mcc/webLogin.html";
                             else
                                 return "https" + "://" + App.User.ServerAddr + (App.User.ServerPort == 80 ? "" : ":" + App.User.ServerPort) + "/mcc/ch/webLogin.html";
                         }
                         else
                         {
-                            var ss = RalroRa.Utils.httpdownload.GetFile(url1);
-                            if (ss)
+                            var enPageFound = RalroRa.Utils.httpdownload.GetFile(url1);
+                            if (enPageFound)
                                 return url1;
                             else
                                 return "https" + "://" + App.User.ServerAddr + (App.User.ServerPort == 80 ? "" : ":" + App.User.ServerPort) + "/mcc/webLogin.html";

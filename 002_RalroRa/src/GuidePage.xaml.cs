@@ -32,7 +32,7 @@ namespace RalroRa
 
             // Only an exact "zh-CN" match picks the Chinese images; every other culture, including
             // other Chinese regions, gets the files ending in "e".
-            lang = System.Globalization.CultureInfo.CurrentUICulture.Name.ToString();
+            lang = System.Globalization.CultureInfo.CurrentUICulture.Name;
 
             brush = new ImageBrush();
 

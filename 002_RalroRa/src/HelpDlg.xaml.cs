@@ -31,7 +31,7 @@ namespace RalroRa
         public HelpDlg()
         {
             InitializeComponent();
-            lang =System.Globalization.CultureInfo.CurrentUICulture.Name.ToString();
+            lang =System.Globalization.CultureInfo.CurrentUICulture.Name;
 
             brush = new ImageBrush();
 

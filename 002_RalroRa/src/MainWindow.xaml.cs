@@ -213,12 +213,12 @@ namespace RalroRa
             {
                 LoggingService.DebugFormatted("screen Name {0}, bound {1}, work area {2}, primary {3}", screen.DeviceName, screen.Bounds.ToString(),screen.WorkingArea.ToString(),screen.Primary.ToString());
             }
-            var scrwidth = System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Height;
-            var scrwide = System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Width;
+            var scrheight = System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Height;
+            var scrwidth = System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Width;
 
-            LoggingService.DebugFormatted("current workarea height:{0}, width:{1}, windows {2},{3}", scrwidth, scrwide, this.Height, this.Width);
-            var coverheight = scrwidth * 80 / 100;
-            var coverwidth = scrwide * 80 / 100;
+            LoggingService.DebugFormatted("current workarea height:{0}, width:{1}, windows {2},{3}", scrheight, scrwidth, this.Height, this.Width);
+            var coverheight = scrheight * 80 / 100;
+            var coverwidth = scrwidth * 80 / 100;
 
             if (coverheight > this.Height && coverwidth > this.Width)
             {
@@ -228,11 +228,11 @@ namespace RalroRa
 
             } else
             {
-                if (this.Height > scrwidth || this.Width > scrwide)
+                if (this.Height > scrheight || this.Width > scrwidth)
                 {
-                    this.Height = scrwidth;
-                    this.Width = scrwide;
-                    LoggingService.DebugFormatted("workarea small, set window height {0}, width {1}", scrwidth, scrwide);
+                    this.Height = scrheight;
+                    this.Width = scrwidth;
+                    LoggingService.DebugFormatted("workarea small, set window height {0}, width {1}", scrheight, scrwidth);
                 }
             }
 
@@ -245,7 +245,6 @@ namespace RalroRa
 
         private void M_WebView_CefProcessMessage(object sender, CefProcessMessage e)
         {
-            string name = e.Name;
             CefListValue list = e.Arguments;
 
             string msg = list.GetString(0);
@@ -1170,10 +1169,10 @@ namespace RalroRa
             {
                 if (!isDragMoved)
                 {
-                    double sw = this.Height;
-                    double sh = this.Width;
-                    double coverheight = sw * 80 / 100;
-                    double coverwidth = sh * 80 / 100;
+                    double height = this.Height;
+                    double width = this.Width;
+                    double coverheight = height * 80 / 100;
+                    double coverwidth = width * 80 / 100;
                     if (coverheight > 768 && coverwidth > 1024)
                     {
                         this.Height = coverheight;
@@ -1182,8 +1181,8 @@ namespace RalroRa
                     }
                     
                     WindowStartupLocation = WindowStartupLocation.Manual;
-                    Top = (sw - this.Height) / 2;
-                    Left = (sh - this.Width) / 2;
+                    Top = (height - this.Height) / 2;
+                    Left = (width - this.Width) / 2;
                     isDragMoved = true;
                 }
             }

@@ -14,8 +14,7 @@ namespace RalroRa
         [STAThread]
         static int Main(string[] args)
         {
-            int res = args.Length;
-            LoggingService.Info(string.Format("{0},{1}", res.ToString(), Process.GetCurrentProcess().Id));
+            LoggingService.Info(string.Format("{0},{1}", args.Length, Process.GetCurrentProcess().Id));
 
             if (args.Length == 0)
             {
@@ -76,7 +75,7 @@ namespace RalroRa
             }
 
             // 设置对浏览器语言的支持
-            string culturename = ( System.Globalization.CultureInfo.CurrentUICulture.Name.ToString().Equals("zh-CN")?"zh-CN":"en-US" );
+            string culturename = ( System.Globalization.CultureInfo.CurrentUICulture.Name.Equals("zh-CN")?"zh-CN":"en-US" );
 
             var settings = new CefSettings
             {

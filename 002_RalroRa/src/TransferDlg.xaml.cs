@@ -69,7 +69,7 @@ namespace RalroRa
                 this.AccountListBox.DataContext = this.AccountListView;
 
                 // 27 units per row, capped at 108 (four rows): 3 accounts give 81, 10 give 108.
-                this.AccountListBox.Height = (float)27 * App.Accounts.Count;
+                this.AccountListBox.Height = 27 * App.Accounts.Count;
                 if (this.AccountListBox.Height >= 108){
                     this.AccountListBox.Height = 108;
                 }
@@ -89,7 +89,6 @@ namespace RalroRa
         /// </summary>
         private void view_Filter(object sender, FilterEventArgs e)
         {
-            int i = App.Accounts.IndexOf((Account)e.Item);
             e.Accepted = true;
         }
 
@@ -212,7 +211,7 @@ namespace RalroRa
             this.Left = PopupControl_X;
             this.Top = PopupControl_Y;
 
-            this.AccountListBox.Height = (float)27 * App.Accounts.Count;
+            this.AccountListBox.Height = 27 * App.Accounts.Count;
             if (this.AccountListBox.Height >= 108)
             {
                 this.AccountListBox.Height = 108;

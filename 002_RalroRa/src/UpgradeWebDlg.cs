@@ -58,20 +58,12 @@ namespace RalroRa
 			webClient.DownloadProgressChanged += new DownloadProgressChangedEventHandler(this.Client_DownloadProgressChanged);
 			webClient.DownloadFileCompleted += new AsyncCompletedEventHandler(this.Client_DownloadFileCompleted);
 			webClient.DownloadFileAsync(new System.Uri(this.address), this.SavePath);
-			LoggingService.DebugFormatted("UpgradeWebDlg, address:{0}, Filename:{1}", new object[]
-			{
-				this.address,
-				this.SavePath
-			});
+			LoggingService.DebugFormatted("UpgradeWebDlg, address:{0}, Filename:{1}", this.address, this.SavePath);
 		}
 
 		private void Client_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
 		{
-			LoggingService.DebugFormatted("DownloadFileCompleted,Cancelled:{0},Error:{1}", new object[]
-			{
-				e.Cancelled,
-				e.Error
-			});
+			LoggingService.DebugFormatted("DownloadFileCompleted,Cancelled:{0},Error:{1}", e.Cancelled, e.Error);
 			this.webClient.Dispose();
 			if (e.Cancelled)
 			{
@@ -83,26 +75,26 @@ namespace RalroRa
 				System.IO.File.Delete(text);
 				System.IO.File.Copy(this.SavePath, text);
 				App.Config.UpgradeWeb = "true";
-				base.DialogResult = new bool?(true);
+				base.DialogResult = true;
 			}
 			else
 			{
 				App.ShowWarnning(System.Windows.Application.Current.FindResource("strRemd67").ToString());
-				base.DialogResult = new bool?(false);
+				base.DialogResult = false;
 			}
 			base.Close();
 		}
 
 		private void Client_DownloadProgressChanged(object sender, DownloadProgressChangedEventArgs e)
 		{
-			this.ProgressDownload.Value = (double)e.ProgressPercentage;
+			this.ProgressDownload.Value = e.ProgressPercentage;
 			this.txtTotalBytes.Text = string.Format("{0}/{1}", FileOperate.GetAutoSizeString(System.Convert.ToDouble(e.BytesReceived), 2), FileOperate.GetAutoSizeString(System.Convert.ToDouble(e.TotalBytesToReceive), 2));
 		}
 
 		private void btnClose_Click(object sender, System.Windows.RoutedEventArgs e)
 		{
 			this.webClient.CancelAsync();
-			this.DialogResult = new bool?(false);
+			this.DialogResult = false;
 			base.Close();
 		}
 

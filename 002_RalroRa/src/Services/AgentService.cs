@@ -419,7 +419,7 @@ SecurityElement.Escape(m_UserId), SecurityElement.Escape(m_Password), roleFlag);
 						string[] ss = Serverinfo.Split('|');
 						if (ss.Length > 0)
 						{
-							Match matchOne = Regex.Match(ss[0].ToString(), @"^?(?<protocol>[^\d]*)://?(?<addr>[\d\.]*):?(?<port>\d+)?");
+							Match matchOne = Regex.Match(ss[0], @"^?(?<protocol>[^\d]*)://?(?<addr>[\d\.]*):?(?<port>\d+)?");
 							if (matchOne.Success)
 							{
 								App.User.ServerAddr = matchOne.Groups["addr"].Value;
@@ -443,7 +443,7 @@ SecurityElement.Escape(m_UserId), SecurityElement.Escape(m_Password), roleFlag);
 							if (intranetaddr.CompareTo("w.com") == 0)
 							{
 								LoggingService.Debug("w.com");
-								Match match = Regex.Match(ss[0].ToString(), @"(?<addr>[\d\.]*):?(?<port>\d+)?");
+								Match match = Regex.Match(ss[0], @"(?<addr>[\d\.]*):?(?<port>\d+)?");
 								if (match.Success)
 								{
 									string port = match.Result("${port}");
@@ -464,7 +464,7 @@ SecurityElement.Escape(m_UserId), SecurityElement.Escape(m_Password), roleFlag);
 								for (int i = 0; i < ss.Length; i++)
 								{
 									string subss = "";
-									Match matchSub = Regex.Match(ss[i].ToString(), @"^?(?<protocol>[^\d]*)://?(?<addr>[\d\.]*):?(?<port>\d+)?");
+									Match matchSub = Regex.Match(ss[i], @"^?(?<protocol>[^\d]*)://?(?<addr>[\d\.]*):?(?<port>\d+)?");
 									if (matchSub.Success)
 									{
 										subss = matchSub.Groups["addr"].Value;
@@ -487,11 +487,11 @@ SecurityElement.Escape(m_UserId), SecurityElement.Escape(m_Password), roleFlag);
 								string addr;
 								if (ss.Length == 1)
 								{
-									addr = ss[0].ToString();
+									addr = ss[0];
 								}
 								else
 								{
-									addr = ss[1].ToString();
+									addr = ss[1];
 								}
 								Match match = Regex.Match(addr, @"^?(?<protocol>[^\d]*)://?(?<addr>[\d\.]*):?(?<port>\d+)?");
 								if (match.Success)
@@ -664,7 +664,7 @@ SecurityElement.Escape(m_UserId), SecurityElement.Escape(m_Password), roleFlag);
 				{
 					MessageEvent msgEvent = new MessageEvent(evtName, xRoot);
 					string fileName = XmlExtend.GetSingleNodeText(msgEvent.EventData, "fileName", "").Trim();
-					string xx = XmlExtend.GetSingleNodeText(msgEvent.EventData, "content", "");
+					string content = XmlExtend.GetSingleNodeText(msgEvent.EventData, "content", "");
 					string encode = XmlExtend.GetSingleNodeText(msgEvent.EventData, "encode", "");
 					string webDir = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "web");
 					string localFile = System.IO.Path.Combine(webDir, fileName);
@@ -688,13 +688,13 @@ SecurityElement.Escape(m_UserId), SecurityElement.Escape(m_Password), roleFlag);
 					}
 					if (encTo != null)
 					{
-						byte[] bytes = encFrom.GetBytes(xx);
+						byte[] bytes = encFrom.GetBytes(content);
 						byte[] bytesEncode = Encoding.Convert(encFrom, encTo, bytes);
 						File.WriteAllBytes(localFile, bytesEncode);
 					}
 					else
 					{
-						File.WriteAllText(localFile, xx);
+						File.WriteAllText(localFile, content);
 					}
 				}
 				else if (evtName.Equals("GetRecordUrlDone") || evtName.Equals("RecordConvertText"))

@@ -75,7 +75,7 @@ namespace RalroRa.Services
                         // Re-shown without animation, unlike a new popup.
                         m_TaskbarIcon.ShowCustomBalloon(control, PopupAnimation.None, null);
                         m_CurrentPopup = control;
-                        break; ;
+                        break;
                     }
                 }
             }
@@ -204,14 +204,14 @@ namespace RalroRa.Services
 
         void FlickerIcon()
         {
-            bool i = true;
+            bool showOnline = true;
             // Swaps the online icon and the blank icon every 450 ms, so one full blink takes 900
             // ms. The loop ends once StopFlickerIcon clears the flag.
             while (isShark)
             {
-                if (i)
+                if (showOnline)
                 {
-                    i = false;
+                    showOnline = false;
                     // Icon changes are queued on the UI dispatcher, because the tray icon belongs
                     // to the UI thread.
                     Application.Current.Dispatcher.BeginInvoke(new Action(() =>
@@ -223,7 +223,7 @@ namespace RalroRa.Services
                 }
                 else
                 {
-                    i = true;
+                    showOnline = true;
                     Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                     {
                         if (isShark)

@@ -16,10 +16,10 @@ namespace RalroRa.Utils
         public static bool RunWhenStart(Boolean started, string exeName, String path)
         {
             LoggingService.Debug("into RunWhenStart");
-            RegistryKey HKLM;
+            RegistryKey runKey;
             try
             {
-                HKLM = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
+                runKey = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
             }
             catch (Exception ex)
             {
@@ -29,11 +29,11 @@ namespace RalroRa.Utils
            
             // OpenSubKey returns null when the Run key does not exist, so it is created before the
             // value is written or deleted.
-            if (HKLM == null)
+            if (runKey == null)
             {
                 try
                 {
-                    HKLM = Registry.CurrentUser.CreateSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run");
+                    runKey = Registry.CurrentUser.CreateSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run");
                 }
                 catch (Exception ex)
                 {
@@ -46,13 +46,13 @@ namespace RalroRa.Utils
                 try
                 {
                     LoggingService.Debug("autostart:" + path);
-                    HKLM.SetValue(exeName, path);
-                    HKLM.Close();
+                    runKey.SetValue(exeName, path);
+                    runKey.Close();
                 }
                 catch (Exception ex)
                 {
                     LoggingService.Error(ex);
-                    HKLM.Close();
+                    runKey.Close();
                     return false;
                 }
               
@@ -64,13 +64,13 @@ namespace RalroRa.Utils
                     LoggingService.Debug("cancel autostart:" + exeName);
                     // DeleteValue throws when no value named exeName exists, so turning off
                     // autostart that was never on returns false.
-                    HKLM.DeleteValue(exeName);
-                    HKLM.Close();
+                    runKey.DeleteValue(exeName);
+                    runKey.Close();
                 }
                 catch (Exception ex)
                 {
                     LoggingService.Error(ex);
-                    HKLM.Close();
+                    runKey.Close();
                     return false;
                 }
             }

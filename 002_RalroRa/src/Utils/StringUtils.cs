@@ -134,8 +134,7 @@ namespace RalroRa.Utils
 
                     foreach (var element in array)
                     {
-                        var strip = element;
-                        if (IsPingIP(strip))
+                        if (IsPingIP(element))
                         {
                             gateway = element;
                             break;

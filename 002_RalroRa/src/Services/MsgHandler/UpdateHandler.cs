@@ -111,7 +111,7 @@ namespace RalroRa.Services.MsgHandler
         private void OnClickUpdate(RalroRa.Model.UpdateMessage msg)
         {
             PopupService.Close();
-            System.Diagnostics.Process.Start(@System.Windows.Forms.Application.StartupPath + @"\Update.exe");
+            System.Diagnostics.Process.Start(System.Windows.Forms.Application.StartupPath + @"\Update.exe");
             System.Windows.Application.Current.Shutdown();
         }
 
@@ -124,7 +124,7 @@ namespace RalroRa.Services.MsgHandler
         }
         private void OnClickCheck(RalroRa.Model.UpdateMessage msg)
         {
-            if (CultureInfo.InstalledUICulture.Name.ToString(CultureInfo.InvariantCulture).Equals("zh-CN"))
+            if (CultureInfo.InstalledUICulture.Name.Equals("zh-CN"))
             {
                 if (App.IsOpenCheckVerDlg)
                 {

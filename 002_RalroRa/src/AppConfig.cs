@@ -2,6 +2,7 @@ using Hex.Common;
 using Hex.Common.Config;
 using Hex.Resource;
 using RalroRa.Model;
+using RalroRa.Services;
 using RalroRa.Utils;
 using System;
 using System.Collections.ObjectModel;
@@ -791,7 +792,7 @@ namespace RalroRa
         public bool ReadNoticeEnabledSetting(string evtId)
         {
             var user = FindUser(App.User.UserId);
-            if (evtId.Contains("GroupAdd"))
+            if (evtId.Contains(RecvEvents.GroupAdd))
             {
                 if (string.IsNullOrEmpty(user.GroupAdd) || user.GroupAdd.Equals("1"))
                 {
@@ -800,7 +801,7 @@ namespace RalroRa
                 else
                     return false;
             }
-            else if (evtId.Contains("UsbAlarm"))
+            else if (evtId.Contains(RecvEvents.UsbAlarm))
             {
                 if (string.IsNullOrEmpty(user.UsbAlarm) || user.UsbAlarm.Equals("1"))
                 {
@@ -811,7 +812,7 @@ namespace RalroRa
                     return false;
                 }
             }
-            else if (evtId.Contains("ContactInfo"))
+            else if (evtId.Contains(RecvEvents.ContactInfo))
             {
                 if (string.IsNullOrEmpty(user.ContactInfo) || user.ContactInfo.Equals("1"))
                 {
@@ -820,7 +821,7 @@ namespace RalroRa
                 else
                     return false;
             }
-            else if (evtId.Contains("MissCallStatus"))
+            else if (evtId.Contains(RecvEvents.MissCallStatus))
             {
                 if (string.IsNullOrEmpty(user.MissCallStatus) || user.MissCallStatus.Equals("1"))
                 {
@@ -829,7 +830,7 @@ namespace RalroRa
                 else
                     return false;
             }
-            else if (evtId.Contains("MissOrderStatus"))
+            else if (evtId.Contains(RecvEvents.MissOrderStatus))
             {
                 if (string.IsNullOrEmpty(user.MissOrderStatus) || user.MissOrderStatus.Equals("1"))
                 {
@@ -838,7 +839,7 @@ namespace RalroRa
                 else
                     return false;
             }
-            else if (evtId.Contains("OrderStatusChange"))
+            else if (evtId.Contains(RecvEvents.OrderStatusChange))
             {
                 if (string.IsNullOrEmpty(user.OrderStatusChange) || user.OrderStatusChange.Equals("1"))
                 {
@@ -854,27 +855,27 @@ namespace RalroRa
         public void SetNoticeSetting(string evtId, bool enabled)
         {
             m_UserConfig.SetInt32("UserCount", m_Users.Count);
-            if (evtId.Contains("GroupAdd"))
+            if (evtId.Contains(RecvEvents.GroupAdd))
             {
                 App.User.GroupAdd = enabled ? "1" : "0";
             }
-            else if (evtId.Contains("UsbAlarm"))
+            else if (evtId.Contains(RecvEvents.UsbAlarm))
             {
                 App.User.UsbAlarm = enabled ? "1" : "0";
             }
-            else if (evtId.Contains("ContactInfo"))
+            else if (evtId.Contains(RecvEvents.ContactInfo))
             {
                 App.User.ContactInfo = enabled ? "1" : "0";
             }
-            else if (evtId.Contains("MissCallStatus"))
+            else if (evtId.Contains(RecvEvents.MissCallStatus))
             {
                 App.User.MissCallStatus = enabled ? "1" : "0";
             }
-            else if (evtId.Contains("MissOrderStatus"))
+            else if (evtId.Contains(RecvEvents.MissOrderStatus))
             {
                 App.User.MissOrderStatus = enabled ? "1" : "0";
             }
-            else if (evtId.Contains("OrderStatusChange"))
+            else if (evtId.Contains(RecvEvents.OrderStatusChange))
             {
                 App.User.OrderStatusChange = enabled ? "1" : "0";
             }

@@ -653,7 +653,7 @@ namespace RalroRa
             txtphone.Text = string.Format(Application.Current.FindResource("strRemd61").ToString(), msg);
             txtdialMethod.Text = App.DialRule;
             btnLangSet.Visibility = System.Windows.Visibility.Collapsed;
-            SwitchAccountHandler.First_ChangeStatusIcon("0");
+            SwitchAccountHandler.First_ChangeStatusIcon(SeatStatus.Online);
             App.User.IsLogin = true;
             App.Isjsexe = true;
             m_LoginOnWeb = true;
@@ -1042,7 +1042,7 @@ namespace RalroRa
             if (m_LoginOnWeb)
             {
                 mnuSwitchSeatOffline.Visibility = System.Windows.Visibility.Visible;
-                if (App.GetService<IAgentService>().SeatStatus.Equals("3") || App.GetService<IAgentService>().SeatStatus.Equals("1"))
+                if (App.GetService<IAgentService>().SeatStatus.Equals(SeatStatus.Not_register) || App.GetService<IAgentService>().SeatStatus.Equals(SeatStatus.Busy))
                 {
                     mnuSwitchSeatOnline.Visibility = System.Windows.Visibility.Collapsed;
                     mnuSwitchSeatNoDisturb.Visibility = System.Windows.Visibility.Collapsed;
@@ -1105,7 +1105,7 @@ namespace RalroRa
             try
             {
                 string val = ((MenuItem)sender).Tag.ToString();
-                if (val.Equals("4"))
+                if (val.Equals(SeatStatus.Offline))
                 {
                     notifyIcon.Dispose();
                     ExecuteJavaScript();
@@ -1113,7 +1113,7 @@ namespace RalroRa
                 SwitchAccountHandler.ChangeStatusIcon(val);
                 App.GetService<IAgentService>().ChangeSeatStatus(val);
                 LoggingService.Debug(val);
-                if (val.Equals("4"))
+                if (val.Equals(SeatStatus.Offline))
                 {
                     IsSwichAccout = true;
                     LoggingService.Debug("switch seat, app restart!");
@@ -1218,7 +1218,7 @@ namespace RalroRa
                 t.Join();//等待t1结束即版本文件下载完。再进行以下操作
 
                 XmlDocument doc = new XmlDocument();
-                doc.LoadXml("<Event attribute=\"" + "Updata" + "\">" + "</Event>");
+                doc.LoadXml("<Event attribute=\"" + RecvEvents.Updata + "\">" + "</Event>");
                 XmlNode root = doc.SelectSingleNode("/Event");
                 if (root == null || root.Attributes == null) return;
                 XmlAttribute familyAttr = root.Attributes["attribute"];
@@ -1249,7 +1249,7 @@ namespace RalroRa
                 t.Join();//等待t1结束即版本文件下载完。再进行以下操作
 
                 XmlDocument doc = new XmlDocument();
-                doc.LoadXml("<Event attribute=\"" + "UpgradeMccs" + "\">" + "</Event>");
+                doc.LoadXml("<Event attribute=\"" + RecvEvents.UpgradeMccs + "\">" + "</Event>");
                 XmlNode root = doc.SelectSingleNode("/Event");
                 if (root == null || root.Attributes == null) return;
                 XmlAttribute familyAttr = root.Attributes["attribute"];
@@ -1538,13 +1538,13 @@ namespace RalroRa
 
         private void SwitchSeat_Click(object sender, RoutedEventArgs e)
         {
-            string val = "4";
+            string val = SeatStatus.Offline;
             notifyIcon.Dispose();
             ExecuteJavaScript();
             SwitchAccountHandler.ChangeStatusIcon(val);
             App.GetService<IAgentService>().ChangeSeatStatus(val);
             LoggingService.Debug(val);
-            if (val.Equals("4"))
+            if (val.Equals(SeatStatus.Offline))
             {
                 IsSwichAccout = true;
                 LoggingService.Debug("switch seat, app restart!");

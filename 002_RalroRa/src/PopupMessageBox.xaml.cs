@@ -41,15 +41,15 @@ namespace RalroRa
             App.GetService<IPopupService>().RestoreMainWindow();
             var po = App.GetService<IPopupService>();
             var msg = po.CurrentMessage;
-            if (msg != null && msg.MessageId == "MissCallStatus")   //未接来电
+            if (msg != null && msg.MessageId == RecvEvents.MissCallStatus)   //未接来电
             {
                 po.Close();
             }
-            if (msg != null && msg.MessageId == "OrderStatusChange") //工单状态变化消息
+            if (msg != null && msg.MessageId == RecvEvents.OrderStatusChange) //工单状态变化消息
             {
                 po.Close();
             }
-            if (msg != null && msg.MessageId == "TimeoutOrder") //超时工单消息
+            if (msg != null && msg.MessageId == RecvEvents.TimeoutOrder) //超时工单消息
             {
                 po.Close();
             }
@@ -73,15 +73,15 @@ namespace RalroRa
         {
             var po = App.GetService<IPopupService>();
             var msg = po.CurrentMessage;
-            if (msg != null && msg.MessageId == "MissCallStatus")   //未接来电
+            if (msg != null && msg.MessageId == RecvEvents.MissCallStatus)   //未接来电
             {
                 po.Close();
             }
-            if (msg != null && msg.MessageId == "OrderStatusChange") //工单状态变化消息
+            if (msg != null && msg.MessageId == RecvEvents.OrderStatusChange) //工单状态变化消息
             {
                 po.Close();
             }
-            if (msg != null && msg.MessageId == "TimeoutOrder") //超时工单消息
+            if (msg != null && msg.MessageId == RecvEvents.TimeoutOrder) //超时工单消息
             {
                 po.Close();
             }

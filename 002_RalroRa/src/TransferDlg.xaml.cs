@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
+using RalroRa.Services;
 
 namespace RalroRa
 {
@@ -247,27 +248,27 @@ namespace RalroRa
 
         private static void LoadStatusImage()
         {
-            m_Status["0"] =  new BitmapImage(
+            m_Status[SeatStatus.Online] =  new BitmapImage(
                     new Uri(
                         "pack://application:,,,/RalroRa;component/resources/sw_online.png",
                         UriKind.RelativeOrAbsolute));
 
-            m_Status["1"] = new BitmapImage(
+            m_Status[SeatStatus.Busy] = new BitmapImage(
                     new Uri(
                         "pack://application:,,,/RalroRa;component/resources/sw_busy.png",
                         UriKind.RelativeOrAbsolute));
 
-            m_Status["4"] = new BitmapImage(
+            m_Status[SeatStatus.Offline] = new BitmapImage(
                     new Uri(
                         "pack://application:,,,/RalroRa;component/resources/sw_offline.png",
                         UriKind.RelativeOrAbsolute));
 
-            m_Status["3"] = new BitmapImage(
+            m_Status[SeatStatus.Not_register] = new BitmapImage(
                     new Uri(
                         "pack://application:,,,/RalroRa;component/resources/sw_not_register.png",
                         UriKind.RelativeOrAbsolute));
 
-            m_Status["2"] = new BitmapImage(
+            m_Status[SeatStatus.No_Disturb] = new BitmapImage(
                     new Uri(
                         "pack://application:,,,/RalroRa;component/resources/sw_no_disturb.png",
                         UriKind.RelativeOrAbsolute));

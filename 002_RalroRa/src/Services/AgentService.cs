@@ -52,7 +52,7 @@ namespace RalroRa.Services
 
 		public bool IsLogin { get; private set; }
 
-		private string m_SeatStatus = "0";
+		private string m_SeatStatus = Services.SeatStatus.Online;
 		private string m_nodiscurballow = "1";
 
 		private int AccountList_Begin = 1;
@@ -100,7 +100,7 @@ namespace RalroRa.Services
 ",
 SecurityElement.Escape(m_UserId), SecurityElement.Escape(m_Password), roleFlag);
 
-			string xmlRequest = BuildRequest(xmlData, "Login");
+			string xmlRequest = BuildRequest(xmlData, SendEvents.Login);
 			if (Send2Mccs != null)
 				Send2Mccs(xmlRequest);
 
@@ -113,7 +113,7 @@ SecurityElement.Escape(m_UserId), SecurityElement.Escape(m_Password), roleFlag);
 
 			string xmlData = string.Format(@"");
 
-			string xmlRequest = BuildRequest(xmlData, "Logout");
+			string xmlRequest = BuildRequest(xmlData, SendEvents.Logout);
 			if (Send2Mccs != null)
 				Send2Mccs(xmlRequest);
 			IsLogin = false;
@@ -124,14 +124,14 @@ SecurityElement.Escape(m_UserId), SecurityElement.Escape(m_Password), roleFlag);
 			if (string.IsNullOrEmpty(id))
 			{
 				string xmlData = string.Format("<type>ext</type><id>{0}</id>", App.User.Accounter);
-				string xmlRequest = BuildRequest(xmlData, "Clear");
+				string xmlRequest = BuildRequest(xmlData, SendEvents.Clear);
 				if (Send2Mccs != null)
 					Send2Mccs(xmlRequest);
 			}
 			else
 			{
 				string xmlData = string.Format("<type>{0}</type><id>{1}</id>", flag, id);
-				string xmlRequest = BuildRequest(xmlData, "Clear");
+				string xmlRequest = BuildRequest(xmlData, SendEvents.Clear);
 				if (Send2Mccs != null)
 					Send2Mccs(xmlRequest);
 			}
@@ -139,7 +139,7 @@ SecurityElement.Escape(m_UserId), SecurityElement.Escape(m_Password), roleFlag);
 
 		public void ChangeSeatStatus(string status)
 		{
-			if (status.Equals("4"))
+			if (status.Equals(Services.SeatStatus.Offline))
 			{
 				Logout();
 				return;
@@ -147,7 +147,7 @@ SecurityElement.Escape(m_UserId), SecurityElement.Escape(m_Password), roleFlag);
 
 			string xmlData = string.Format(@"<status>{0}</status>", status);
 
-			string xmlRequest = BuildRequest(xmlData, "SwitchAccount");
+			string xmlRequest = BuildRequest(xmlData, SendEvents.SwitchAccount);
 			if (Send2Mccs != null)
 				Send2Mccs(xmlRequest);
 		}
@@ -156,7 +156,7 @@ SecurityElement.Escape(m_UserId), SecurityElement.Escape(m_Password), roleFlag);
 		{
 			string xmlData = string.Format(@"<transfrom type=""{0}"" id=""{1}""/> <transto type=""{2}""  id=""{3}""/>",
 				TrandferType, TransferId, TranstoType, TranstoId);
-			string xmlRequest = BuildRequest(xmlData, "Transfer");
+			string xmlRequest = BuildRequest(xmlData, SendEvents.Transfer);
 			if (Send2Mccs != null)
 				Send2Mccs(xmlRequest);
 		}
@@ -166,7 +166,7 @@ SecurityElement.Escape(m_UserId), SecurityElement.Escape(m_Password), roleFlag);
 			string xmlData = string.Format(@"<mccsver>{0}</mccsver> <webver>{1}</webver> <mccsdb>{2}</mccsdb> <telebookdb>{3}</telebookdb>",
 	mccsver, webver, mccsdb, telebookdb);
 
-			string xmlRequest = BuildRequest(xmlData, "UpgradeMccs");
+			string xmlRequest = BuildRequest(xmlData, SendEvents.UpgradeMccs);
 			if (Send2Mccs != null)
 				Send2Mccs(xmlRequest);
 		}
@@ -208,7 +208,7 @@ SecurityElement.Escape(m_UserId), SecurityElement.Escape(m_Password), roleFlag);
 		public void ReadAccountList()
 		{
 			string xmlData = string.Format(@"<begin>{0}</begin> <to>{1}</to>", AccountList_Begin, AccountList_To);
-			string xmlRequest = BuildRequest(xmlData, "ReadAccountList");
+			string xmlRequest = BuildRequest(xmlData, SendEvents.ReadAccountList);
 			if (Send2Mccs != null)
 				Send2Mccs(xmlRequest);
 			AccountList_Begin += 20;
@@ -254,7 +254,7 @@ SecurityElement.Escape(m_UserId), SecurityElement.Escape(m_Password), roleFlag);
 		public void ReadTransrate()
 		{
 			string xmlData = string.Format(@"<begin>{0}</begin> <to>{1}</to>", TransferList_Begin, TransferList_To);
-			string xmlRequest = BuildRequest(xmlData, "ReadTransrate");
+			string xmlRequest = BuildRequest(xmlData, SendEvents.ReadTransrate);
 			if (Send2Mccs != null)
 				Send2Mccs(xmlRequest);
 			TransferList_Begin += 15;
@@ -268,7 +268,7 @@ SecurityElement.Escape(m_UserId), SecurityElement.Escape(m_Password), roleFlag);
 
 		public void EnjoyContact(string msg)
 		{
-			string xmlRequest = BuildRequest(msg, "EnjoyContact");
+			string xmlRequest = BuildRequest(msg, SendEvents.EnjoyContact);
 			if (Send2Mccs != null)
 				Send2Mccs(xmlRequest);
 		}
@@ -276,7 +276,7 @@ SecurityElement.Escape(m_UserId), SecurityElement.Escape(m_Password), roleFlag);
 		public void ReadVersion()
 		{
 			string xmlData = "";
-			string xmlRequest = BuildRequest(xmlData, "ReadVersion");
+			string xmlRequest = BuildRequest(xmlData, SendEvents.ReadVersion);
 			if (Send2Mccs != null)
 				Send2Mccs(xmlRequest);
 		}
@@ -284,14 +284,14 @@ SecurityElement.Escape(m_UserId), SecurityElement.Escape(m_Password), roleFlag);
 		public void ReadOP()
 		{
 			string xmlData = "";
-			string xmlRequest = BuildRequest(xmlData, "ReadOP");
+			string xmlRequest = BuildRequest(xmlData, SendEvents.ReadOP);
 			if (Send2Mccs != null)
 				Send2Mccs(xmlRequest);
 		}
 		public void ReadDialRule()
 		{
 			string xmlData = "";
-			string xmlRequest = BuildRequest(xmlData, "ReadDialRule");
+			string xmlRequest = BuildRequest(xmlData, SendEvents.ReadDialRule);
 			if (Send2Mccs != null)
 				Send2Mccs(xmlRequest);
 		}
@@ -299,7 +299,7 @@ SecurityElement.Escape(m_UserId), SecurityElement.Escape(m_Password), roleFlag);
 		public void ReadOrderMsg()
 		{
 			string xmlData = "";
-			string xmlRequest = BuildRequest(xmlData, "ReadOrderMsg");
+			string xmlRequest = BuildRequest(xmlData, SendEvents.ReadOrderMsg);
 			if (Send2Mccs != null)
 				Send2Mccs(xmlRequest);
 		}
@@ -393,7 +393,7 @@ SecurityElement.Escape(m_UserId), SecurityElement.Escape(m_Password), roleFlag);
 
 				XmlAttribute attr = xRoot.Attributes["attribute"];
 				string evtName = attr == null ? "" : attr.Value;
-				if (evtName.Equals("LoginDone"))
+				if (evtName.Equals(RecvEvents.LoginDone))
 				{
 					MessageEvent msgEvent = new MessageEvent(evtName, xRoot);
 					IsLogin = true;
@@ -528,7 +528,7 @@ SecurityElement.Escape(m_UserId), SecurityElement.Escape(m_Password), roleFlag);
 					App.User.AutoLogin = false;
 					App.Config.SaveUserList();
 					App.Config.LastUser = App.User.UserId;
-					evtName = evtName.Replace("LoginDone", "MissCallStatus");
+					evtName = evtName.Replace(RecvEvents.LoginDone, RecvEvents.MissCallStatus);
 					/*同步问题可能导致未处理第一条未接来电背景灯闪烁*/
 					while (MessageEventReceived == null) Thread.Sleep(10);
 					if (!XmlExtend.GetSingleNodeText(msgEvent.EventData, "missnum", "").Equals("0") && !XmlExtend.GetSingleNodeText(msgEvent.EventData, "missnum", "").Equals(""))
@@ -538,14 +538,14 @@ SecurityElement.Escape(m_UserId), SecurityElement.Escape(m_Password), roleFlag);
 					ReadOP();
 					ReadVersion();
 				}
-				else if (evtName.Equals("ReadTransrateDone"))
+				else if (evtName.Equals(RecvEvents.ReadTransrateDone))
 				{
 					MessageEvent msgEvent = new MessageEvent(evtName, xRoot);
 					AddTransrateList(msgEvent);
 					if (!App.AccountListMsg.ReadAccountListFinish)
 						ReadTransrate();
 				}
-				else if (evtName.Equals("ReadAccountDone"))
+				else if (evtName.Equals(RecvEvents.ReadAccountDone))
 				{
 					MessageEvent msgEvent = new MessageEvent(evtName, xRoot);
 					string nodisurballow = XmlExtend.GetSingleNodeText(msgEvent.EventData, "nodiscurballow", "").Trim();
@@ -554,27 +554,27 @@ SecurityElement.Escape(m_UserId), SecurityElement.Escape(m_Password), roleFlag);
 						m_nodiscurballow = nodisurballow;
 					}
 				}
-				else if (evtName.Equals("LoginFailure"))
+				else if (evtName.Equals(RecvEvents.LoginFailure))
 				{
 					IsLogin = false;
 					string Message = xRoot.InnerText;
-					OnLoginDone(Message, "4");
+					OnLoginDone(Message, Services.SeatStatus.Offline);
 				}
-				else if (evtName.Equals("LogoutDone"))
+				else if (evtName.Equals(RecvEvents.LogoutDone))
 				{
 				}
-				else if (evtName.Equals("AccountExit"))
+				else if (evtName.Equals(RecvEvents.AccountExit))
 				{
 					App.User.AccountExitId = App.User.Accounter;
 					App.Config.SaveUserList();
 				}
-				else if (evtName.Equals("LoginIP"))
+				else if (evtName.Equals(RecvEvents.LoginIP))
 				{
 					MessageEvent msgEvent = new MessageEvent(evtName, xRoot);
 					App.LoginIP = XmlExtend.GetSingleNodeText(msgEvent.EventData, "curl", "").Trim();
 					LoggingService.DebugFormatted("get LoginIP {0}", App.LoginIP);
 				}
-				else if (evtName.Equals("ReadVersionDone"))
+				else if (evtName.Equals(RecvEvents.ReadVersionDone))
 				{
 					MessageEvent msgEvent = new MessageEvent(evtName, xRoot);
 					App.swver = XmlExtend.GetSingleNodeText(msgEvent.EventData, "swver", "");
@@ -582,13 +582,13 @@ SecurityElement.Escape(m_UserId), SecurityElement.Escape(m_Password), roleFlag);
 					App.telebookver = XmlExtend.GetSingleNodeText(msgEvent.EventData, "telebookver", "");
 					App.webversion = XmlExtend.GetSingleNodeText(msgEvent.EventData, "webver", "");
 				}
-				else if (evtName.Equals("ReadOPDone") || evtName.Equals("OPChange"))
+				else if (evtName.Equals(RecvEvents.ReadOPDone) || evtName.Equals(RecvEvents.OPChange))
 				{
 					MessageEvent msgEvent = new MessageEvent(evtName, xRoot);
 					App.operatornum = XmlExtend.GetSingleNodeText(msgEvent.EventData, "operator", "").Replace('|', ',');
 					ShowOp(App.operatornum);
 				}
-				else if (evtName.Equals("ReadDialRuleDone"))
+				else if (evtName.Equals(RecvEvents.ReadDialRuleDone))
 				{
 					MessageEvent msgEvent = new MessageEvent(evtName, xRoot);
 					string numbertype = XmlExtend.GetSingleNodeText(msgEvent.EventData, "dialMethod", "");
@@ -607,7 +607,7 @@ SecurityElement.Escape(m_UserId), SecurityElement.Escape(m_Password), roleFlag);
 						ReadOP();
 					}
 				}
-				else if (evtName.Equals("DialRuleChange"))
+				else if (evtName.Equals(RecvEvents.DialRuleChange))
 				{
 					MessageEvent msgEvent = new MessageEvent(evtName, xRoot);
 					string numbertype = XmlExtend.GetSingleNodeText(msgEvent.EventData, "dialMethod", "");
@@ -622,7 +622,7 @@ SecurityElement.Escape(m_UserId), SecurityElement.Escape(m_Password), roleFlag);
 					}
 					ShowOp(App.operatornum);
 				}
-				else if (evtName.Equals("QueryOldDBDone"))
+				else if (evtName.Equals(RecvEvents.QueryOldDBDone))
 				{
 					MessageEvent msgEvent = new MessageEvent(evtName, xRoot);
 					string flag = XmlExtend.GetSingleNodeText(msgEvent.EventData, "flag", "");
@@ -643,7 +643,7 @@ SecurityElement.Escape(m_UserId), SecurityElement.Escape(m_Password), roleFlag);
 						ReadOP();
 					}
 				}
-				else if (evtName.Equals("ErrorReport"))
+				else if (evtName.Equals(RecvEvents.ErrorReport))
 				{
 					MessageEvent msgEvent = new MessageEvent(evtName, xRoot);
 					string filename = XmlExtend.GetSingleNodeText(msgEvent.EventData, "filename", "").Trim() + ".zip";
@@ -660,7 +660,7 @@ SecurityElement.Escape(m_UserId), SecurityElement.Escape(m_Password), roleFlag);
 						Utils.Upload.PostFileToServer(uploadurl, localFile);
 					}
 				}
-				else if (evtName.Equals("WriteConvertText"))
+				else if (evtName.Equals(RecvEvents.WriteConvertText))
 				{
 					MessageEvent msgEvent = new MessageEvent(evtName, xRoot);
 					string fileName = XmlExtend.GetSingleNodeText(msgEvent.EventData, "fileName", "").Trim();
@@ -697,7 +697,7 @@ SecurityElement.Escape(m_UserId), SecurityElement.Escape(m_Password), roleFlag);
 						File.WriteAllText(localFile, content);
 					}
 				}
-				else if (evtName.Equals("GetRecordUrlDone") || evtName.Equals("RecordConvertText"))
+				else if (evtName.Equals(RecvEvents.GetRecordUrlDone) || evtName.Equals(RecvEvents.RecordConvertText))
 				{
 					MessageEvent msgEvent = new MessageEvent(evtName, xRoot);
 					Recordurl = XmlExtend.GetSingleNodeText(msgEvent.EventData, "url", "").Trim();
@@ -726,43 +726,43 @@ SecurityElement.Escape(m_UserId), SecurityElement.Escape(m_Password), roleFlag);
 							Recordurl = "http://" + App.Config.PbxRecordSite + Recordurl.Substring(Recordurl.IndexOf("/mcc"));
 					}
 					
-					if (evtName.Equals("GetRecordUrlDone"))
+					if (evtName.Equals(RecvEvents.GetRecordUrlDone))
 					{
 						Thread thread = new Thread(new ThreadStart(HandleRecorder));
 						thread.IsBackground = true;
 						thread.Start();
 					}
-					else if (evtName.Equals("RecordConvertText"))
+					else if (evtName.Equals(RecvEvents.RecordConvertText))
 					{
 						Thread thread = new Thread(new ThreadStart(HandleRecordConvertText));
 						thread.IsBackground = true;
 						thread.Start();
 					}
 				}
-				else if (evtName.Equals("UsbMiss") && !App.User.IsLogin)
+				else if (evtName.Equals(RecvEvents.UsbMiss) && !App.User.IsLogin)
 				{
 					//不是任务并且未登陆，认为是USB插入导致的消息
 					var msgEvent = new MessageEvent(evtName, xRoot);
 					String strError = XmlExtend.GetSingleNodeText(msgEvent.EventData, "safeflag", "").Equals("0") ? (string)Application.Current.FindResource("strRemd27") : (string)Application.Current.FindResource("strRemd26");
-					OnLoginDone(strError, "4");
+					OnLoginDone(strError, Services.SeatStatus.Offline);
 				}
-				else if (evtName.Equals("Conference"))
+				else if (evtName.Equals(RecvEvents.Conference))
 				{
 					var msgEvent = new MessageEvent(evtName, xRoot);
 					string attribute = XmlExtend.GetAttribute(msgEvent.EventData.SelectSingleNode("Room"), "attribute", "");
 
 					if (attribute.Equals("Update"))
 					{
-						evtName = evtName.Replace("Conference", "ConferenceUpdate");
+						evtName = evtName.Replace(RecvEvents.Conference, RecvEvents.ConferenceUpdate);
 						OnRecvMsg(evtName, xRoot);
 					}
 					else if (attribute.Equals("Close"))
 					{
-						evtName = evtName.Replace("Conference", "ConferenceClose");
+						evtName = evtName.Replace(RecvEvents.Conference, RecvEvents.ConferenceClose);
 						OnRecvMsg(evtName, xRoot);
 					}
 				}
-				else if (evtName.Equals("UpgradeWeb"))
+				else if (evtName.Equals(RecvEvents.UpgradeWeb))
 				{
 					var msgEvent = new MessageEvent(evtName, xRoot);
 					string Serverinfo = XmlExtend.GetSingleNodeText(msgEvent.EventData, "webport", "").Trim();
@@ -784,7 +784,7 @@ SecurityElement.Escape(m_UserId), SecurityElement.Escape(m_Password), roleFlag);
 					App.Config.LastUser = App.User.UserId;
 					UpgradeWeb(Serverinfo);
 				}
-				else if (evtName.Equals("MccsHistory"))
+				else if (evtName.Equals(RecvEvents.MccsHistory))
 				{
 					if (!App.ShowmccsHistory)
 					{

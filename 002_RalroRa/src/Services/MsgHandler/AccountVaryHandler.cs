@@ -17,7 +17,7 @@ namespace RalroRa.Services.MsgHandler
         /// </summary>
         public override void HandleMsg(Model.MessageEvent msg)
         {
-            string accountStatus = XmlExtend.GetSingleNodeText(msg.EventData, "status", "0");
+            string accountStatus = XmlExtend.GetSingleNodeText(msg.EventData, "status", SeatStatus.Online);
             if (!string.IsNullOrEmpty(accountStatus))
             {
                 // The seat status is stored before the icon is switched, so the tip refresh after
@@ -56,11 +56,11 @@ namespace RalroRa.Services.MsgHandler
         /// </summary>
         private static void LoadStatusIcons()
         {
-            m_StatusIcons["0"] = new BitmapImage(new System.Uri("pack://application:,,,/RalroRa;component/resources/st_online.png", System.UriKind.RelativeOrAbsolute));
-            m_StatusIcons["1"] = new BitmapImage(new System.Uri("pack://application:,,,/RalroRa;component/resources/st_busy.png", System.UriKind.RelativeOrAbsolute));
-            m_StatusIcons["2"] = new BitmapImage(new System.Uri("pack://application:,,,/RalroRa;component/resources/st_no_disturb.png", System.UriKind.RelativeOrAbsolute));
-            m_StatusIcons["3"] = new BitmapImage(new System.Uri("pack://application:,,,/RalroRa;component/resources/st_not_register.png", System.UriKind.RelativeOrAbsolute));
-            m_StatusIcons["4"] = new BitmapImage(new System.Uri("pack://application:,,,/RalroRa;component/resources/st_offline.png", System.UriKind.RelativeOrAbsolute));
+            m_StatusIcons[SeatStatus.Online] = new BitmapImage(new System.Uri("pack://application:,,,/RalroRa;component/resources/st_online.png", System.UriKind.RelativeOrAbsolute));
+            m_StatusIcons[SeatStatus.Busy] = new BitmapImage(new System.Uri("pack://application:,,,/RalroRa;component/resources/st_busy.png", System.UriKind.RelativeOrAbsolute));
+            m_StatusIcons[SeatStatus.No_Disturb] = new BitmapImage(new System.Uri("pack://application:,,,/RalroRa;component/resources/st_no_disturb.png", System.UriKind.RelativeOrAbsolute));
+            m_StatusIcons[SeatStatus.Not_register] = new BitmapImage(new System.Uri("pack://application:,,,/RalroRa;component/resources/st_not_register.png", System.UriKind.RelativeOrAbsolute));
+            m_StatusIcons[SeatStatus.Offline] = new BitmapImage(new System.Uri("pack://application:,,,/RalroRa;component/resources/st_offline.png", System.UriKind.RelativeOrAbsolute));
         }
     }
 }

@@ -13,13 +13,13 @@ namespace RalroRa.Services.MsgHandler
             IPopupService popupServiec = App.GetService<IPopupService>();
             foreach (BaseMessage item in popupServiec.StackMessages)
             {
-                if (item.MessageId == "ContactInfo")
+                if (item.MessageId == RecvEvents.ContactInfo)
                 {
                     item.Handled = true;
                 }
             }
             BaseMessage curMessage = popupServiec.CurrentMessage;
-            if (curMessage != null && curMessage.MessageId == "ContactInfo")
+            if (curMessage != null && curMessage.MessageId == RecvEvents.ContactInfo)
             {
                 popupServiec.Close();
             }

@@ -13,14 +13,14 @@ namespace RalroRa.Services.MsgHandler
             IPopupService popupServiec = App.GetService<IPopupService>();
             foreach (BaseMessage item in popupServiec.StackMessages)
             {
-                if (item.MessageId == "ConferenceUpdate")
+                if (item.MessageId == RecvEvents.ConferenceUpdate)
                 {
                     item.Handled = true;
                 }
             }
 
             BaseMessage curMessage = popupServiec.CurrentMessage;
-            if (curMessage != null && curMessage.MessageId == "ConferenceUpdate")
+            if (curMessage != null && curMessage.MessageId == RecvEvents.ConferenceUpdate)
             {
                 popupServiec.Close();
             }

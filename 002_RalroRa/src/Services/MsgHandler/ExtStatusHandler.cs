@@ -18,7 +18,7 @@ namespace RalroRa.Services.MsgHandler
 
             foreach (BaseMessage item in popupServiec.StackMessages)
             {
-                if (item.MessageId == "ContactInfo")
+                if (item.MessageId == RecvEvents.ContactInfo)
                 {
                     string callid = GetSubstring(item.Message, "CallId");
                     string tele = GetSubstring(item.Message, "curtele");
@@ -35,7 +35,7 @@ namespace RalroRa.Services.MsgHandler
             }
 
             BaseMessage curMessage = popupServiec.CurrentMessage;
-            if (curMessage != null && curMessage.MessageId == "ContactInfo")
+            if (curMessage != null && curMessage.MessageId == RecvEvents.ContactInfo)
             {
                 string callid = GetSubstring(curMessage.Message, "CallId");
                 string tele = GetSubstring(curMessage.Message, "curtele");

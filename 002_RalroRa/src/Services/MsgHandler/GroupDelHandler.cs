@@ -11,13 +11,13 @@ namespace RalroRa.Services.MsgHandler
             IPopupService popupServiec = App.GetService<IPopupService>();
             foreach (BaseMessage item in popupServiec.StackMessages)
             {
-                if (item.MessageId == "GroupAdd")
+                if (item.MessageId == RecvEvents.GroupAdd)
                 {
                     item.Handled = true;
                 }
             }
             BaseMessage curMessage = popupServiec.CurrentMessage;
-            if (curMessage != null && curMessage.MessageId == "GroupAdd")
+            if (curMessage != null && curMessage.MessageId == RecvEvents.GroupAdd)
             {
                 popupServiec.Close();
             }

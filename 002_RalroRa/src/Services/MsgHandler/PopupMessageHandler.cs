@@ -17,19 +17,19 @@ namespace RalroRa.Services.MsgHandler
         {
             // While the main window is open, contact, share and transfer-failure events only bring
             // it forward. They never pop up.
-            if (App.IsMainWindowOpen && msg.Id.Contains("ContactInfo"))
+            if (App.IsMainWindowOpen && msg.Id.Contains(RecvEvents.ContactInfo))
             {
                 Application.Current.MainWindow.Activate();
                 return;
             }
-            if (App.IsMainWindowOpen && msg.Id.Contains("ShareStatus"))
+            if (App.IsMainWindowOpen && msg.Id.Contains(RecvEvents.ShareStatus))
             {
                 Application.Current.MainWindow.Activate();
                 return;
             }
             if (App.IsMainWindowOpen)
             {
-                if (msg.Id.Contains("TransferFailure") || msg.Id.Contains("TransferFailed"))
+                if (msg.Id.Contains(RecvEvents.TransferFailure) || msg.Id.Contains(RecvEvents.TransferFailed))
                 {
                     Application.Current.MainWindow.Activate();
                     return;
@@ -60,14 +60,14 @@ namespace RalroRa.Services.MsgHandler
             BaseMessage curMessage = popupServiec.CurrentMessage;
             // Any new pop-up replaces a visible "TimeInfo" pop-up and marks queued ones as
             // handled.
-            if (curMessage != null && curMessage.MessageId == ("TimeInfo"))
+            if (curMessage != null && curMessage.MessageId == (RecvEvents.TimeInfo))
             {
                 popupServiec.Close();
             }
 
             foreach (BaseMessage item in popupServiec.StackMessages)
             {
-                if (item.MessageId == "TimeInfo")
+                if (item.MessageId == RecvEvents.TimeInfo)
                 {
                     item.Handled = true;
                 }

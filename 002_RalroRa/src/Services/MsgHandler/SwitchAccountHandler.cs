@@ -9,7 +9,7 @@ namespace RalroRa.Services.MsgHandler
 
         public override void HandleMsg(Model.MessageEvent msg)
         {
-            string accountStatus = XmlExtend.GetSingleNodeText(msg.EventData, "status", "0");
+            string accountStatus = XmlExtend.GetSingleNodeText(msg.EventData, "status", SeatStatus.Online);
             if (!string.IsNullOrEmpty(accountStatus))
             {
                 AgentService.SetSeatStatus(accountStatus);

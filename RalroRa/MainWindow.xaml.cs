@@ -812,7 +812,7 @@ namespace RalroRa
             else
             {
                 verDlg.Message = string.Format(Application.Current.FindResource("strVersion0").ToString());
-                verDlg.Message2 = string.Format("{0}", "2.0.0.25");
+                verDlg.Message2 = "2.0.0.25";
             }
             IsOpenAboutDlg = true;
             verDlg.ShowDialog();

@@ -111,7 +111,7 @@ SecurityElement.Escape(m_UserId), SecurityElement.Escape(m_Password), roleFlag);
 			if (!IsLogin)
 				return;
 
-			string xmlData = string.Format(@"");
+			string xmlData = "";
 
 			string xmlRequest = BuildRequest(xmlData, SendEvents.Logout);
 			if (Send2Mccs != null)

@@ -20,7 +20,7 @@ namespace RalroRa.Services.MsgHandler
             // string is shown as it is.
             if (remindinfo.IndexOf('|') == -1)
             {
-                missmsg = remindinfo.Replace(string.Format("{0}", "|"), string.Format("{0}", "\n"));
+                missmsg = remindinfo.Replace("|", "\n");
             }
             else
             {

@@ -10,7 +10,7 @@ namespace RalroRa.Services.MsgHandler
         protected override BaseMessage ParseMessage(Model.MessageEvent msg)
         {
             // Each '|' becomes a line break, so each entry is shown on its own line.
-            string remindmsg = XmlExtend.GetSingleNodeText(msg.EventData, "missinfo", "").Replace(string.Format("{0}", "|"), string.Format("{0}", "\n"));
+            string remindmsg = XmlExtend.GetSingleNodeText(msg.EventData, "missinfo", "").Replace("|", "\n");
 
             InfoMessage result =
                 new InfoMessage(string.Format(Application.Current.FindResource("strRemd38").ToString(), XmlExtend.GetSingleNodeText(msg.EventData, "missnum", "")), remindmsg, MessageBoxImage.Asterisk);
